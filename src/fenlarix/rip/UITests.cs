@@ -1,0 +1,10 @@
+namespace fenlarix.rip
+{
+    /// <summary>
+    /// Holds no tests.
+    /// </summary>
+    public sealed class UITests
+    {
+        
+    }
+}
