@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.Windows;
 
 /// Dialogue text
 /// Ovveridable callback for a Button press

@@ -9,7 +9,7 @@ public sealed class ExamineJournalTrigger : MonoBehaviour, ITriggerable {
     /// journal. It always reports the trigger as handled.
     /// </summary>
     public bool OnTrigger() {
-        if (journalOverwriteConfig != null) journalOverwriteConfig.LoadJournal(bForceRefresh: false);
+        if (journalOverwriteConfig != null) journalOverwriteConfig.LoadJournal(forceSetAsInventoryJournal: false);
 
         //This delay is for when you hit an item and then switch to it before the animation is complete, it would show a glitch visual on the first frame
         //Putting it there 1 frame later fixes this

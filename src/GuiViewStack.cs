@@ -1,10 +1,9 @@
-using GameVanilla.Core;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-
-
+namespace fenlarix.rip.ui
+{
 /// <summary>
 /// Tracks the open GUI views, one entry per state, with CurrentState on top.
 /// </summary>
@@ -107,4 +106,5 @@ public sealed class GuiViewStack : MonoBehaviour
 
 		return true;
 	}
+}
 }

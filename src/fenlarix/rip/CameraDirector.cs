@@ -2,9 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.PostProcessing.Utilities;
 using System.Collections.Generic;
-using Ui;
-using Entity;
-using Audio;
 
 using UnityStandardAssets.ImageEffects;
 using fenlarix.rip.ui;
@@ -445,7 +442,7 @@ namespace fenlarix.rip
             SetActiveCamera(GetCamera(defaultCameraHash), null);
         }
 
-        public void SetActiveCamera(Camera camera, GameObject focusObject)
+        public void SetActiveCamera(Camera camera, GameObject focusObject = null)
         {
             if (camera == null)
             {

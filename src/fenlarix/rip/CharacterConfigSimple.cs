@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
 using fenlarix.rip;
-using UltimateShadersFree;
 
 namespace fenlarix.rip
 {

@@ -1,5 +1,3 @@
-using fenlarix.rip.Locomotion;
-using fenlarix.rip.UI;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Timeline;
 using UnityEngine.Assertions;
-using rip.utilities;
 
 namespace fenlarix.rip
 {

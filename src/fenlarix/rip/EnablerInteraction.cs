@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using MovementEffects;
-using rip.utilities;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Playables;

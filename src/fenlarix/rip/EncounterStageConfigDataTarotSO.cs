@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using fenlarix.rip;
-using fenlarix.serialisation;
 using System;
 using Ink.Runtime;
 

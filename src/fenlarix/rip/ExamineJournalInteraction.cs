@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Timeline;
-using rip.utilities;
 
 namespace fenlarix.rip
 {
@@ -130,7 +129,7 @@ namespace fenlarix.rip
 
                 if (journalOverwriteConfig != null)
                 {
-                    journalOverwriteConfig.LoadJournal(modal: false);
+                    journalOverwriteConfig.LoadJournal(forceSetAsInventoryJournal: false);
                 }
 
                 // Shows the journal about one frame later (0.016 s), after the configuration load

@@ -22,6 +22,24 @@ namespace fenlarix.rip {
         }
 
         /// <summary>
+        /// Sets the hide flags of this GameObject and of every descendant.
+        /// </summary>
+        public static void HideFlagsRecursive(this GameObject go, HideFlags flags) {
+            go.hideFlags = flags;
+            foreach (Transform child in go.transform) {
+                child.gameObject.HideFlagsRecursive(flags);
+            }
+        }
+
+        /// <summary>
+        /// Returns the GameObject's component of type T, adding one when it has none.
+        /// </summary>
+        public static T GetOrAddComponent<T>(this GameObject go) where T : Component {
+            T comp = go.GetComponent<T>();
+            return comp ? comp : go.AddComponent<T>();
+        }
+
+        /// <summary>
         /// Depth-first pre-order over all descendants, excluding parent itself, evaluated lazily.
         /// </summary>
         public static IEnumerable<Transform> EnumerateTransforms(Transform parent) {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using fenlarix.rip.ui;
-using fenlarix.rip.utilities;
 using UnityEngine.Assertions;
-using rip.utilities;
 
 namespace fenlarix.rip
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using fenlarix.rip.savedata;
-using RootMotion.FinalIK;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -25,6 +24,9 @@ namespace fenlarix.rip
             LevelTransition,
             Movie
         }
+
+        public delegate void InteractionBecameActive(IInteraction interaction);
+        public delegate void InteractionBecameInactive(IInteraction interaction);
 
         // Signals that another Interaction is "ready" (basically checked active)
         public event InteractionBecameActive OnInteractionBecameActive;

@@ -165,7 +165,7 @@ namespace fenlarix.rip
             // Ensure all clues are in their correct state
             SetCluesActive();
 
-            (this as IInteraction).OnInteractionStarted?.Invoke(this);
+            OnInteractionStarted?.Invoke(this);
 
             FocusCamera(FocusPointCamera);
 
@@ -197,7 +197,7 @@ namespace fenlarix.rip
             // If this was the last remaining interaction available to us, then we're finished
             if (cluesDiscovered.Count == clues.Length)
             {
-                (this as IInteraction).OnInteractionEnded?.Invoke(this);
+                OnInteractionEnded?.Invoke(this);
 
                 CloseDownInteraction();
             }

@@ -1,9 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AK;
 using UnityEngine.Playables;
-using Pool = System.Collections.Generic.Dictionary<String, System.Collections.Generic.List<Pose>>;
+using Pool = System.Collections.Generic.Dictionary<System.String, System.Collections.Generic.List<UnityEngine.Pose>>;
 
 namespace fenlarix.rip {
 /// <summary>

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Random=UnityEngine.Random;
-using Pool = System.Collections.Generic.Dictionary<String, System.Collections.Generic.List<Pose>>;
+using Pool = System.Collections.Generic.Dictionary<System.String, System.Collections.Generic.List<UnityEngine.Pose>>;
 
 namespace fenlarix.rip {
 [Serializable]

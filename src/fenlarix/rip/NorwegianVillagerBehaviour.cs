@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Pool = System.Collections.Generic.Dictionary<String, System.Collections.Generic.List<Pose>>;
+using Pool = System.Collections.Generic.Dictionary<System.String, System.Collections.Generic.List<UnityEngine.Pose>>;
 
 namespace fenlarix.rip {
 [RequireComponent(typeof(Animator))]

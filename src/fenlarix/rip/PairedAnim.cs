@@ -1,5 +1,4 @@
 using UnityEngine;
-using Animancer;
 
 namespace fenlarix.rip
 {

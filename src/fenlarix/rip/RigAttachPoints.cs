@@ -1,4 +1,3 @@
-using AnimancerUtilities;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 
 using fenlarix.rip;
-using fenlarix.serialisation;
-using NaughtyAttributes;
 
 #if UNITY_EDITOR
 using UnityEditor;

@@ -23,7 +23,7 @@ namespace fenlarix.rip
             {
                 if (null != task)
                 {
-                    data.Active = task.Wrapper.Active;
+                    data.Active = ((IInteraction)task).Wrapper.Active;
                 }
                 
                 return data.Active;
@@ -42,7 +42,7 @@ namespace fenlarix.rip
         {
             get {
                 if (null != this.Task) {
-					data.Complete = task.Wrapper.Complete;
+					data.Complete = ((IInteraction)task).Wrapper.Complete;
 				}
                 
 				return data.Complete;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pipeline;
 using UnityEngine;
 
 namespace fenlarix.rip

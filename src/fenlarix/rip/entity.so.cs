@@ -98,7 +98,7 @@ namespace fenlarix.rip {
             return cached;
         }
 
-        public GameObject Instantiate(Transform parent) => Instantiate(Vector3.zero, Quaternion.identity, parent);
+        public GameObject Instantiate(Transform parent = null) => Instantiate(Vector3.zero, Quaternion.identity, parent);
 
         public void DestroyInstance() {
             if (cached) {

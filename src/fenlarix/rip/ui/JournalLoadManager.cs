@@ -4,8 +4,6 @@ using UnityEngine;
 
 namespace fenlarix.rip.ui
 {
-    public delegate void JournalLoadEvent(Journal journal);
-
     /// <summary>
     /// Persistent singleton that builds the two journal view controllers, caches one Journal
     /// instance per JournalSO, and creates interaction objects for journal pages.
@@ -443,7 +441,7 @@ namespace fenlarix.rip.ui
 
                     interactionComponent.SetObjectToTrigger(dumbObjectToTrigger);
 
-                    Interaction interactionWrapper = interactionComponent.Wrapper;
+                    Interaction interactionWrapper = ((IInteraction)interactionComponent).Wrapper;
                     interactionWrapper.InteractionSo = interaction;
 
                     interactableObject.Add(interactionWrapper);

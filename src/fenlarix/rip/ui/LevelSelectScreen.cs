@@ -1,6 +1,5 @@
 using System;
 using fenlarix.rip.savedata;
-using fenlarix.rip.settings;
 using UnityEngine;
 using UnityEngine.UI;
 

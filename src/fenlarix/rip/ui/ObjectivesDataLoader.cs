@@ -167,7 +167,7 @@ namespace fenlarix.rip.ui
                         // the guarded add above.
                         _objectiveMenuItem_LUT.Add(task.Task, objectiveMenuItem);
                         taskMenuItem.Lock();
-                        Interaction interaction = task.Task.Wrapper as Interaction;
+                        Interaction interaction = ((IInteraction)task.Task).Wrapper;
                         // Removing before adding keeps exactly one handler per interaction across
                         // reloads.
                         interaction.OnInteractionBecameActive -= OnTaskBecameActive;

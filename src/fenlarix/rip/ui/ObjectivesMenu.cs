@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace fenlarix.rip.ui
 {
-    using MenuData = UIExpandableMenuData;
     using ContentData = ObjectivesBrowserContentData;
     
     /// <summary>

@@ -151,7 +151,7 @@ namespace fenlarix.rip.ui
             if (task.IsHidden) return;
             
             UpdateNotification(objective, task);
-            notificationSlideAnimator.ShowDialogue();
+            ((IDialogueGUI)notificationSlideAnimator).ShowDialogue();
             AkSoundEngine.PostEvent(AkEventId.PLAY_HUD_NOTIFICATION_SHOW, gameObject);
         }
 
@@ -273,7 +273,7 @@ namespace fenlarix.rip.ui
 
         private void Show()
         {
-            notificationSlideAnimator.ShowDialogue();
+            ((IDialogueGUI)notificationSlideAnimator).ShowDialogue();
         }
 
         private IEnumerator HideNotificationAfterDelay()
@@ -285,7 +285,7 @@ namespace fenlarix.rip.ui
 
         public void Hide()
         {
-            notificationSlideAnimator.HideDialogue();
+            ((IDialogueGUI)notificationSlideAnimator).HideDialogue();
         }
 
         private void Update()

@@ -1,5 +1,4 @@
 using fenlarix.rip;
-using fenlarix.rip.Framework;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

@@ -19,7 +19,8 @@ namespace fenlarix.rip.ui
             MousePointer = 16,
             Interactions = 32,
             Inventory = 64,
-            PauseMenu = 128
+            PauseMenu = 128,
+            ObjectViewer = 256
         }
 
         public enum UIElementState

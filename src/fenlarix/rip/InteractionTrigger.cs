@@ -1,0 +1,17 @@
+namespace fenlarix.rip
+{
+    /// <summary>
+    /// What starts an interaction.
+    /// </summary>
+    public enum InteractionTrigger
+    {
+        StartOnTargetReached,
+        StartOnTouch,
+        StartOnUI,
+        AutoStart,
+        StartOnStartOnly,
+        CustomStart,
+        StartOnButtonInteraction,
+        StartOnPush
+    }
+}

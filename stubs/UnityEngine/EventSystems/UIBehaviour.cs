@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour (Unity UI): base of the UI components, with overridable messages.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnValidate() { }
+        protected virtual void Reset() { }
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnTransformParentChanged() { }
+
+        /// <summary>True while the component is enabled and its GameObject active in the hierarchy.</summary>
+        public virtual bool IsActive() => isActiveAndEnabled;
+        public bool IsDestroyed() => this == null;
+    }
+}
