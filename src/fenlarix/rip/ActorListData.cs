@@ -185,9 +185,9 @@ namespace fenlarix.rip
                     }
                     else
                     {
-                        // The custom slot is found by casting ConfigType.CUSTOM to an index into
+                        // The custom slot is found by casting ActorConfig.Custom to an index into
                         // ConfigSOs, so the order of that enum has to match the array.
-                        var cfg = pair.Value.CharacterConfig.ConfigSOs[(int) CharacterConfigSettingsSO.ConfigType.CUSTOM];
+                        var cfg = pair.Value.CharacterConfig.ConfigSOs[(int) ActorConfig.Custom];
 
                         if (cfg != null)
                         {

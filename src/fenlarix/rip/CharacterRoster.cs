@@ -182,7 +182,7 @@ namespace fenlarix.rip {
 
 				// A failure aborts the rest only with a custom config asset and a non-custom
 				// inline config; other failures move on to the next entry.
-				if(!valid && ActorConfig.CustomConfig != traitData.actorConfig && null != traitData.customConfig) {
+				if(!valid && ActorConfig.Custom != traitData.actorConfig && null != traitData.customConfig) {
 					return false;
 				}
 			}

@@ -100,5 +100,15 @@ namespace fenlarix.rip
 		private void CheckSelection()
 		{
 		}
+
+		/// <summary>
+		/// Every registered section appends its text in turn; the result replaces the info text.
+		/// </summary>
+		private void OnUpdateDebugInfo()
+		{
+			string txt = string.Empty;
+			debugInfo?.Invoke(ref txt);
+			if (DebugInfoText) DebugInfoText.text = txt;
+		}
 	}
 }

@@ -342,7 +342,7 @@ namespace fenlarix.rip
             // Throw.
             PotionEventManager.HideActionButton(1);
 
-            if (dataSO.data.submitButtonType == PotionButtonType.Done)
+            if (dataSO.data.submitButtonType == EncounterStageConfigDataPotion.SubmitButtonType.Done)
             {
                 PotionEventManager.SetDoneIcon(2);
             }

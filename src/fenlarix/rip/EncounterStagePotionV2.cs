@@ -393,7 +393,7 @@ namespace fenlarix.rip
         {
             UpdatePotionButtons();
             PotionEventManager.HideActionButton((int)PotionButtonId.Reset);       //Reset always clears the concoction 
-            if(dataSO.data.submitButtonType == ePotionCompleteAction.DonePotion)
+            if(dataSO.data.submitButtonType == EncounterStageConfigDataPotion.SubmitButtonType.Done)
             {
                 PotionEventManager.SetDoneIcon((int)PotionButtonId.Throw);
             }

@@ -35,7 +35,9 @@ namespace fenlarix.rip
 			InFromBlack,
 			OutThenIn,
 			SnapToBlack,
-			Default
+			Default,
+			InFromWhite,
+			NoChange
 		}
 		
 		[System.Serializable]

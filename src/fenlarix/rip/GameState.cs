@@ -296,9 +296,9 @@ namespace fenlarix.rip
         private void UpdateWWiseStatus()
         {
             if (isPaused)
-                SoundEffects.PlayEvent("Pause_All_Fenlarix_Rip");
+                SoundEffects.PlayEvent("Pause_All_Fenlarix_Rip", gameObject);
             else
-                SoundEffects.PlayEvent("Resume_All_Fenlarix_Rip");
+                SoundEffects.PlayEvent("Resume_All_Fenlarix_Rip", gameObject);
         }
 
         private void UpdateAnnosoft()

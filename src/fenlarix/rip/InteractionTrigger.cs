@@ -11,7 +11,8 @@ namespace fenlarix.rip
         AutoStart,
         StartOnStartOnly,
         CustomStart,
-        StartOnButtonInteraction,
-        StartOnPush
+        /// <summary>Older names of StartOnUI.</summary>
+        StartOnButtonInteraction = StartOnUI,
+        StartOnPush = StartOnUI
     }
 }

@@ -111,7 +111,7 @@ namespace fenlarix.rip {
 		/// Uses the curve points as given; the array needs at least three points. Start and end are
 		/// curve parameters, clamped to 0..1 when sampled.
 		/// </summary>
-		public void SetTargetBezier( Vector3[] curvepoints, float startPoint, float endPoint, float time, double delay = -1.0 )
+		public void SetTargetBezier( Vector3[] curvepoints, float startPoint, float endPoint, float time = -1.0f, double delay = -1.0 )
 		{
 			arrived = false;
 			style = MoveStyle.BezierLerp;

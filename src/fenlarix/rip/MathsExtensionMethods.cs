@@ -45,7 +45,7 @@ namespace fenlarix.rip
             return null;
         }
 
-        public static int RandomByWeight(IList<KeyValuePair<int, float>> choices)
+        public static int RandomByWeight(this IList<KeyValuePair<int, float>> choices)
         {
             var totalWeight = 0.0f;
             for (var i = 0; i < choices.Count; i++)

@@ -136,7 +136,7 @@ namespace UnityEngine
 
         static IEnumerable<Object> Found(Type type, bool includeInactive)
         {
-            foreach (Object o in s_Live.Values.ToArray())
+            foreach (Object o in s_Live.Values)
             {
                 if (o.m_Destroyed || o.m_IsAsset || !type.IsInstanceOfType(o)) continue;
                 if (!includeInactive)

@@ -54,7 +54,7 @@ namespace fenlarix.rip.ui
 				_videoPlayer.OnMoviePlaybackEnded -= OnMovieEnd;
 
 				_videoPlayer.OnMoviePlaybackEnded += OnMovieEnd;
-				bool playSuccess = _videoPlayer.Play(_videoClip, shouldFadeIn: true, FadeOut.FadeType.Default, movieIsSkippable);
+				bool playSuccess = _videoPlayer.Play(_videoClip, fadeIn: true, FadeOut.FadeType.Default, movieIsSkippable);
 				Singleton<HUD>.Instance.OnMovieStarted(null);
 
 				if (CanvasBackground == null)
