@@ -26,7 +26,7 @@ namespace fenlarix.rip
         {
             PlayEvent(eventName, gameObject);
         }
-        public static void PlayEvent(string eventName, GameObject gameObject = null)
+        public static void PlayEvent(string eventName, GameObject gameObject) 
         {
             AkSoundEngine.PostEvent(eventName, gameObject);
         }

@@ -1,4 +1,5 @@
 // Stand-in for Unity's object cloning (Unity engine): Instantiate copies serialized fields and remaps references.
+#pragma warning disable SYSLIB0050 // IsNotSerialized/IsSerializable mirror Unity's serialization rules
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -124,6 +124,8 @@ namespace UnityEngine
         public static void HoldButton(string button, bool down) => Input.HoldButton(button, down);
         /// <summary>The touches <see cref="Input.touches"/> reports during the next frame.</summary>
         public static void SetTouches(params Touch[] touches) => Input.s_Touches = touches ?? new Touch[0];
+        /// <summary>The hit every Physics.Raycast reports from now on (null: rays hit nothing again).</summary>
+        public static void SetRaycastHit(RaycastHit? hit) => Physics.s_Fed = hit;
 
         // ---- components ----
         internal static void Register(Component c)

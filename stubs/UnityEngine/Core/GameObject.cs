@@ -223,7 +223,7 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) => Live().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
 
         /// <summary>A plain GameObject named after the primitive (no mesh or collider here).</summary>
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
+        public static GameObject CreatePrimitive(PrimitiveType type) { var go = new GameObject(type.ToString()); Primitives.Build(go, type); return go; }
 
         // ---- destruction ----
         internal override void DestroyNow()

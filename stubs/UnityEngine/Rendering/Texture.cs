@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's textures and sprites (Unity engine): sizes and a real pixel array; nothing is drawn.
+// Stand-in for UnityEngine's textures and sprites (Unity engine): sizes and real pixel arrays; only what the
+// drawing calls of Graphics/GL put into a render texture is drawn.
 using System;
 
 namespace UnityEngine
@@ -22,14 +23,26 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { base.width = width; base.height = height; }
         internal Texture2D() { }
 
-        Color[] Px => pixels != null && pixels.Length == width * height ? pixels : (pixels = new Color[Math.Max(0, width * height)]);
+        internal Color[] Px => pixels != null && pixels.Length == width * height ? pixels : (pixels = new Color[Math.Max(0, width * height)]);
 
         public Color[] GetPixels() => (Color[])Px.Clone();
         public void SetPixels(Color[] colors) { if (colors.Length != Px.Length) throw new ArgumentException("Array size must match the texture size"); pixels = (Color[])colors.Clone(); }
         public Color32[] GetPixels32() => Array.ConvertAll(Px, c => (Color32)c);
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-        /// <summary>Nothing is rendered, so there is nothing to read: the texture keeps its pixels.</summary>
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
+        /// <summary>Copies the rectangle of RenderTexture.active (what was drawn into it) to destX, destY; outside parts are skipped.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        {
+            var rt = RenderTexture.active;
+            if (rt == null) return;
+            Color[] src = rt.Px, dst = Px;
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++)
+                {
+                    int sx = (int)source.x + x, sy = (int)source.y + y, dx = destX + x, dy = destY + y;
+                    if (sx >= 0 && sy >= 0 && sx < rt.width && sy < rt.height && dx >= 0 && dy >= 0 && dx < width && dy < height)
+                        dst[dy * width + dx] = src[sy * rt.width + sx];
+                }
+        }
         /// <summary>Raw RGBA bytes (no real PNG encoding).</summary>
         public byte[] EncodeToPNG()
         {
@@ -39,9 +52,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A render target: its size only; RenderTexture.active is a plain static.</summary>
+    /// <summary>A render target: its size and pixels (row 0 at the bottom); RenderTexture.active is a plain static.</summary>
     public class RenderTexture : Texture
     {
+        Color[] pixels;
+        internal Color[] Px => pixels != null && pixels.Length == width * height ? pixels : (pixels = new Color[Math.Max(0, width * height)]);
         public int depth;
         public int antiAliasing = 1;
         public static RenderTexture active;

@@ -181,7 +181,7 @@ namespace UnityEngine
         {
             foreach (JProperty p in j.Properties())
             {
-                if (p.Name == "type" || (p.Name == "name" && target is ScriptableObject)) continue;
+                if (p.Name == "type" || (p.Name == "name" && target is ScriptableObject && target.GetType().GetField("name", Inst) == null)) continue;
                 try { SetMember(target, p.Name, p.Value, root); }
                 catch (Exception e) { Debug.LogError("Resources: can't set " + target.GetType().Name + "." + p.Name + ": " + e.Message); }
             }
