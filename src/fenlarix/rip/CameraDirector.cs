@@ -172,7 +172,7 @@ namespace fenlarix.rip
                 // again the next time it is read.
                 if (null != cached.setupMaterials)
                 {
-                    cached.setupMaterials.Clear();
+                    cached.setupMaterials = null;
                 }
             }
         }

@@ -208,8 +208,8 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
       // parse commands.
       var line = story.Continue();
       Debug.Log("line: " + line);
-      // Lines whose tags fail to parse are neither stored nor played. The timer fallback below
-      // still runs for them.
+      // Lines without tags are neither stored nor played; the next line is read on the following
+      // frame.
       bool result = InkStoryParser.ParseTags(story, line, characterCameraMap, this.gameObject, ref node);
       if (result)
       {
@@ -248,7 +248,7 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
 
       // An eventID of zero means no Wwise event was posted, because of "nowwise", edit mode or a
       // failed post. The line's length is then estimated from its text.
-      if (node.utterance.eventID == 0)
+      if (node.utterance?.eventID == 0)
       {
         testUseTimer = true;
         lineDuration = CalcClipLength(node);

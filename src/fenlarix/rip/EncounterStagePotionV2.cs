@@ -392,14 +392,15 @@ namespace fenlarix.rip
         private void ConfigureIngredientButtons()
         {
             UpdatePotionButtons();
-            PotionEventManager.HideActionButton((int)PotionButtonId.Reset);       //Reset always clears the concoction 
+            // Action slots as PotionsUI.Initialise fills them: 0 carries Reset, 2 carries Throw.
+            PotionEventManager.HideActionButton(0);       //Reset always clears the concoction 
             if(dataSO.data.submitButtonType == EncounterStageConfigDataPotion.SubmitButtonType.Done)
             {
-                PotionEventManager.SetDoneIcon((int)PotionButtonId.Throw);
+                PotionEventManager.SetDoneIcon(2);
             }
             else
             {
-                PotionEventManager.SetThrowIcon((int)PotionButtonId.Throw);
+                PotionEventManager.SetThrowIcon(2);
             }     
         }
 

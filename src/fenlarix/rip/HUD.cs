@@ -323,6 +323,8 @@ namespace fenlarix.rip
 			fenlarix.rip.ui.JournalLoadManager.Instance.Clear();
 			// Clearing this flag lets RebuildHUD run DoGameInit again.
 			gameInitComplete = false;
+			// The blurred cameras go with the scene being quit, so the rebuilt HUD starts unblurred.
+			isCameraBlurred = false;
         }
 
         public void RebuildHUD()

@@ -46,7 +46,7 @@ namespace fenlarix.rip
 
 		#region Variables
 		public PotionIngredientDataSO Data => this.data;
-		public string Name => this.data != null ? this.data.IngredientName : "Unknown Ingredient";
+		public virtual string Name => this.data != null ? this.data.IngredientName : "Unknown Ingredient";
 		public Potency Potency => _potency;
 		/// <summary>
 		/// Throws when data is null, unlike Name, which falls back to a default string.
@@ -173,6 +173,7 @@ namespace fenlarix.rip
 		private int potenctyClass = 1;
 
 		private List<CompoundPair> mixerPairs = new List<CompoundPair>();
+		private string name;
 
 		#region Constructors 
 		/// <summary>
@@ -203,6 +204,7 @@ namespace fenlarix.rip
 		public ComplexIngredient(IngredientIndex inIndex, string inName, IngredientClass inClassification, IngredientType inType, int inPotencyClass, Potency inPotency, bool viable = true)
 		{
 			this.index = inIndex;
+			this.name = inName;
 			// Stores the caller's Potency without copying, so later Add calls mutate the caller's
 			// object too.
 			_potency = inPotency;
@@ -223,6 +225,7 @@ namespace fenlarix.rip
 		}
 		#endregion
 		#region Variables
+		public override string Name => name ?? base.Name;
 		public IngredientType Type => type;
 		public IngredientIndex Index => index;
 		public int PotencyClass => potenctyClass;

@@ -56,7 +56,7 @@ namespace fenlarix.rip
     {
         /// <summary>
         /// Fills node.utterance and node.subtitle from the current line's tags. A line without tags
-        /// leaves node unchanged. The method always returns true.
+        /// leaves node unchanged and returns false.
         /// </summary>
         public static bool ParseTags(Story story, string line, Dictionary<string, SpeakerCameraMapping> characterCameraMap, GameObject context, ref ConversationNode node)
         {
@@ -94,7 +94,7 @@ namespace fenlarix.rip
                 node.subtitle = new Subtitle(tagValues.eventName, tagValues.character, line);
             }
 
-            return true;
+            return tags.Count > 0;
         }
 
         /// <summary>

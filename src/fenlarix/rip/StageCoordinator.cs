@@ -50,7 +50,7 @@ namespace fenlarix.rip
         public void LoadTimeOfDayStack(TimeOfDaySO[] newTimeOfDay)
         {
             // Stack built from an array pushes in array order, so the last element ends on top;
-            // ToArray returns top first, so reloading a saved ToArray reverses the order.
+            // the stack is saved bottom first to match.
             this.timeOfDay = new Stack<TimeOfDaySO>(newTimeOfDay);
         }
 
@@ -68,7 +68,7 @@ namespace fenlarix.rip
             if(this.timeOfDay.Count == 0 || this.timeOfDay.Peek() != newTimeOfDay)
             {
                 this.timeOfDay.Push(newTimeOfDay);
-                GameState.CurrentTimeOfDayStack = this.timeOfDay.ToArray();
+                GameState.CurrentTimeOfDayStack = this.timeOfDay.Reverse().ToArray();
             }
 
             if(applyOnSet)
@@ -91,7 +91,7 @@ namespace fenlarix.rip
 
             this.timeOfDay.Pop();
 
-            GameState.CurrentTimeOfDayStack = this.timeOfDay.ToArray();
+            GameState.CurrentTimeOfDayStack = this.timeOfDay.Reverse().ToArray();
 
             if(applyOnPop)
             {

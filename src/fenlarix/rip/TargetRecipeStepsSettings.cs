@@ -1,12 +1,11 @@
 namespace fenlarix.rip
 {
     /// <summary>
-    /// How the recipe card lists the steps: not at all, with undiscovered mixers hidden, or in full.
+    /// How the recipe card lists the steps: not at all, or with undiscovered mixers hidden.
     /// </summary>
     public enum TargetRecipeStepsSettings
     {
         Off,
-        FillInBlanks,
-        ShowAll
+        FillInBlanks
     }
 }

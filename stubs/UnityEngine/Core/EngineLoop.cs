@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Drives the stand-in engine. A frame (<see cref="Step"/>): Time advances, Start for new components,
-    /// FixedUpdate, Update, coroutines and Invokes that are due, <see cref="FrameUpdate"/>, LateUpdate,
+    /// FixedUpdate, Update, coroutines and Invokes that are due, <see cref="FrameUpdate"/>, LateUpdate, OnGUI,
     /// WaitForEndOfFrame coroutines, deferred Destroy, then per-frame input is cleared.
     /// </summary>
     public static class EngineLoop
@@ -54,6 +54,7 @@ namespace UnityEngine
                 foreach (Coroutine c in s_Coroutines.ToArray()) if (!c.m_Done && c.ReadyInUpdate()) c.Advance();
                 Raise(FrameUpdate);
                 ForEachLive("LateUpdate");
+                ForEachLive("OnGUI");
                 foreach (Coroutine c in s_Coroutines.ToArray()) if (!c.m_Done && c.WaitsForEndOfFrame) c.Advance();
                 s_Coroutines.RemoveAll(c => c.m_Done);
                 RunDestroys();

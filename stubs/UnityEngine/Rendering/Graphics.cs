@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's immediate drawing (Graphics, GL, GUI) (Unity engine): textures are copied and drawn
-// into render textures (alpha-blended, nearest pixel); the GUI draws nothing.
+// into render textures (alpha-blended, nearest pixel); the GUI draws nothing but its buttons take clicks.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -73,10 +73,12 @@ namespace UnityEngine
         public GUIStyleState normal = new GUIStyleState();
     }
 
-    /// <summary>Immediate-mode GUI: labels draw nothing and buttons are never clicked.</summary>
+    /// <summary>Immediate-mode GUI (OnGUI, once a frame): labels draw nothing; a button is clicked by a left
+    /// mouse press this frame inside its rect (GUI space: y runs down from the top of the screen).</summary>
     public static class GUI
     {
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static bool Button(Rect position, string text) => false;
+        public static bool Button(Rect position, string text) =>
+            Input.GetMouseButtonDown(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
     }
 }

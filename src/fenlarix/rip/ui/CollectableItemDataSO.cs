@@ -44,9 +44,8 @@ namespace fenlarix.rip.ui
 
         public void Load()      // Invoked by game code to load
         {
-            // The value returned by Load is not kept; the inventory flag is copied from the
-            // current saveData.
-            CollectableItemSaveData.Load(id);
+            // The stored record replaces saveData, and the inventory flag is copied from it.
+            saveData = CollectableItemSaveData.Load(id);
             inventoryObjectSO.Unlocked = saveData.Unlocked;
         }
 

@@ -110,6 +110,7 @@ namespace fenlarix.rip.ui
             // This is taken after parenting, so the controller that is exposed is the one under
             // the picker rect.
             collectablesPickerController = inventoryMenuGO.GetComponentInChildren<CollectablesPickerController>(true);
+            collectablesTab.Initialise(inventoryMenuGO);
             
             isInitialised = true;
         }

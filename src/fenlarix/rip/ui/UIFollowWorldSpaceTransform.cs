@@ -22,8 +22,9 @@ namespace fenlarix.rip.ui
         public void Initialise(Canvas canvas, Camera camera, GameObject targetGameObject)
         {
             // GetComponentInChildren also searches this object itself, so this can pick up the
-            // root's own RectTransform before any child's.
-            _UIElement = GetComponentInChildren<RectTransform>();
+            // root's own RectTransform before any child's; inactive ones count, as the journal's
+            // hover icons are hidden before they are initialised.
+            _UIElement = GetComponentInChildren<RectTransform>(true);
 
             _canvas = canvas;
             _camera = camera;
