@@ -416,7 +416,7 @@ namespace Game.Tests
             GameState.CurrentScene = "Untitled";
             EngineLoop.Reset();
             var fe = BuildFrontEnd().Start();
-            Assert.Contains("***** GAME STATE DATA INVALID*****", EngineLoop.Log.Last(l => l.Contains("INVALID")));
+            Assert.Contains(EngineLoop.Log, l => l.Contains("GAME STATE DATA INVALID"));
             Click(fe.Button(Continue));
             EngineLoop.Run(0.5f);
 

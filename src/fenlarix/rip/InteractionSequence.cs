@@ -10,7 +10,7 @@ namespace fenlarix.rip
 	{
 		private void Awake()
 		{
-			InteractionHelpers.CreateInteractionWrapper(this);
+			InteractionHelpers.CreateInteractionWrapper(this as IInteraction);
 		}
 
 		public void OnAwake()
