@@ -52,13 +52,6 @@ namespace Game.Tests
         static void Press(KeyCode key) { EngineLoop.PressKey(key); EngineLoop.Step(1f / 60f); }
         static int Faults => EngineLoop.ExceptionCount + EngineLoop.ErrorCount;
 
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            return asset;
-        }
-
         static T Part<T>(string name, Transform parent) where T : Component
         {
             var part = new GameObject(name).AddComponent<T>();

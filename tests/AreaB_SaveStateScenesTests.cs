@@ -35,7 +35,7 @@ namespace Game.Tests
         /// A named ScriptableObject as Unity loads an asset: its serialized arrays and lists are
         /// empty, not missing.
         /// </summary>
-        private static T Asset<T>(string name) where T : ScriptableObject
+        private static new T Asset<T>(string name) where T : ScriptableObject
         {
             var asset = ScriptableObject.CreateInstance<T>();
             asset.name = name;

@@ -171,8 +171,6 @@ namespace Game.Tests
 
         static EGuiViewState View => GuiViewController.Instance.CurrentState;
 
-        static void Click(GameObject go) => ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
         static void Hover(GameObject go) => ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
 
         static void Key(KeyCode key, KeyCode modifier = KeyCode.None)

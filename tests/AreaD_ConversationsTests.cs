@@ -17,16 +17,6 @@ namespace Game.Tests
     /// <summary>Area D: conversations, story state, subtitles, timeline, cutscenes and sound.</summary>
     public class AreaD_ConversationsTests : EngineTest
     {
-        static void Click(GameObject go) =>
-            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var so = ScriptableObject.CreateInstance<T>();
-            so.name = name;
-            return so;
-        }
-
         /// <summary>An interaction asset as the editor saves it (empty lists, an id).</summary>
         static InteractionSO InteractionAsset(string name)
         {

@@ -12,8 +12,6 @@ namespace Game.Tests
     /// <summary>Area E: journal, inventory, collectables, codex, objectives and tutorial.</summary>
     public class AreaE_JournalInventoryTests : EngineTest
     {
-        static void Click(GameObject go) => ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
         /// <summary>A game scene's camera director, then the HUD as the game brings it up, settled for a moment.</summary>
         static HUD Hud()
         {

@@ -16,13 +16,6 @@ namespace Game.Tests
         // The listener list is static, as in the game: a stage left over from another test must not hear clicks.
         public AreaF_PotionsTests() { PotionEventManager.RemoveAllListeners(); }
 
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var so = ScriptableObject.CreateInstance<T>();
-            so.name = name;
-            return so;
-        }
-
         static PotionIngredientDataSO Ingredient(string name, params int[] effects)
         {
             var so = Asset<PotionIngredientDataSO>(name);
@@ -30,9 +23,6 @@ namespace Game.Tests
             Set(so, "potencyEffects", effects);
             return so;
         }
-
-        static void Click(GameObject go) =>
-            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
         static string Shown(Text text) => text.text;
 
@@ -54,18 +44,6 @@ namespace Game.Tests
             if (Slot(name) == null) Click(Action(5));
             if (Slot(name) == null) Click(Action(4));
             return Slot(name);
-        }
-
-        static T Wrapped<T>(string name, out InteractionSO so, Type type = null) where T : Component
-        {
-            so = Asset<InteractionSO>(name);
-            var go = Inactive(name);
-            var comp = go.AddComponent(type ?? typeof(T));
-            var wrapper = go.AddComponent<Interaction>();
-            wrapper.interaction = (MonoBehaviour)comp;
-            wrapper.InteractionSo = so;
-            so.Interaction = wrapper;
-            return (T)comp;
         }
 
         /// <summary>An interaction stage that waits a minute: its running shows the encounter routed there.</summary>

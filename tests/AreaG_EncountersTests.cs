@@ -35,32 +35,12 @@ namespace Game.Tests
             Assert.Equal(errorsBefore, EngineLoop.ErrorCount);
         }
 
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var so = ScriptableObject.CreateInstance<T>();
-            so.name = name;
-            return so;
-        }
-
         /// <summary>A stage asset of the given type and config; links are set by the caller.</summary>
         static StageSequenceSO Stage(string name, EncounterStageType type, EncounterStageConfigDataSO config)
         {
             var so = Asset<StageSequenceSO>(name);
             so.data = new StageSequenceData { stageType = type, configDataSO = config };
             return so;
-        }
-
-        /// <summary>An interaction (wrapper + component + asset), inactive, as a scene holds it.</summary>
-        static T Wrapped<T>(string name, out InteractionSO so, Type type = null) where T : Component
-        {
-            so = Asset<InteractionSO>(name);
-            var go = Inactive(name);
-            var comp = go.AddComponent(type ?? typeof(T));
-            var wrapper = go.AddComponent<Interaction>();
-            wrapper.interaction = (MonoBehaviour)comp;
-            wrapper.InteractionSo = so;
-            so.Interaction = wrapper;
-            return (T)comp;
         }
 
         /// <summary>A DelayInteraction started by a custom start, ending after the given time.</summary>

@@ -33,13 +33,6 @@ namespace Game.Tests
             return cam;
         }
 
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var so = ScriptableObject.CreateInstance<T>();
-            so.name = name;
-            return so;
-        }
-
         /// <summary>
         /// A party member placed in the scene as a persistent root entity: its EntitySO (with a prefab),
         /// Character, CharacterConfig with a Player config, Animator, NavMeshAgent and movement parts.
