@@ -701,7 +701,7 @@ namespace Game.Tests
             Assert.True(((ITriggerable)With<CutsceneMessage>(go, ("entity", mary.Entity), ("enableCloth", true))).OnTrigger());
             EngineLoop.Run(0.1f);
             Assert.True(cloth.enabled);
-            Assert.Equal(0, EngineLoop.ExceptionCount);
+            Assert.Equal(0, EngineLoop.ExceptionCount + EngineLoop.ErrorCount);
         }
 
         [Fact]
@@ -868,6 +868,8 @@ namespace Game.Tests
             var picker = (InventoryPickerController)Get(hud, "inventoryPickerController");
             Assert.True((bool)Get(picker.PickerItemLookup[picker.CodexButton], "isSelected"));
             Assert.False((bool)Get(picker.PickerItemLookup[picker.JournalButton], "isSelected"));
+            Assert.True(EngineLoop.RunUntil(() => hud.InventoryScreen.transform.Find("Content/CodexTab/Panel").gameObject.activeInHierarchy, 2));
+            Assert.False(hud.InventoryScreen.transform.Find("Content/ObjectivesTab/Panel").gameObject.activeInHierarchy);
             Assert.Equal(0, EngineLoop.ExceptionCount);
         }
 

@@ -250,10 +250,21 @@ namespace Game.Tests
             Assert.True(inventory.Find("Footer").gameObject.activeSelf);
             Assert.Equal(Color.white, objectivesButton.GetComponentInChildren<Text>().color);
 
+            // The collectables tab opens on the project's shipped collectables.
+            Click(inventory.Find("Header/Menu/Picker/Content/Collectables").gameObject);
+            EngineLoop.Run(0.5f);
+            Assert.True(hud.CollectableObjectDialogue.Visible);
+
             Click(inventory.Find("Footer/CloseButton").gameObject);
             EngineLoop.Run(1f);
             Assert.False(hud.InventoryScreen.Showing);
             Assert.NotEqual(EGuiViewState.Inventory, GuiViewController.Instance.CurrentState);
+
+            // Reopened, the inventory shows the tab it was closed on.
+            EngineLoop.PressKey(KeyCode.I);
+            EngineLoop.Run(2f);
+            Assert.True(hud.CollectableObjectDialogue.Visible);
+            Assert.True(Tab("Collectables").activeInHierarchy);
             Assert.Equal(0, EngineLoop.ExceptionCount);
         }
 
@@ -273,9 +284,8 @@ namespace Game.Tests
             EngineLoop.Run(2f);
             Assert.True(hud.InventoryScreen.Showing);
 
-            // The player turns to the collectables tab: the viewer shows the doll and its texts.
-            Click(hud.InventoryScreen.transform.Find("Header/Menu/Picker/Content/Collectables").gameObject);
-            EngineLoop.Run(0.5f);
+            // The inventory opens on the collectables tab: the viewer shows the doll and its texts.
+            Assert.True(hud.InventoryScreen.transform.Find("Content/CollectablesTab/Panel").gameObject.activeInHierarchy);
             Assert.True(dialogue.Visible);
             Assert.Equal("InGame/Inventory/Doll", ((Text)Get(dialogue, "_titleText")).text);
             var model = dialogue.InventoryObjectViewer.GetComponentInChildren<ExaminableObject>();
@@ -314,8 +324,8 @@ namespace Game.Tests
             EngineLoop.Run(2f);
             Assert.True(hud.InventoryScreen.Showing);
 
-            // The player turns to the codex tab: the entry's category is open on it.
-            Click(hud.InventoryScreen.transform.Find("Header/Menu/Picker/Content/Codex").gameObject);
+            // The inventory opens on the codex tab, with the entry's category open.
+            Assert.True(hud.InventoryScreen.transform.Find("Content/CodexTab/Panel").gameObject.activeInHierarchy);
             Assert.True(item.gameObject.activeInHierarchy);
             Click(item.gameObject);
             var content = UnityEngine.Object.FindObjectOfType<CodexBrowserContent>();

@@ -1013,6 +1013,7 @@ namespace fenlarix.rip
                 // the default case.
                 case UIElementsConfig.UIElementFlags.HUD:
                 case UIElementsConfig.UIElementFlags.Dialogue:
+                case UIElementsConfig.UIElementFlags.ObjectViewer:
                     break;
 
                 case UIElementsConfig.UIElementFlags.InGameHUD:
@@ -1843,6 +1844,7 @@ namespace fenlarix.rip
         private void SelectTab( Picker.PickerItem tabButton )
         {
             inventoryPickerController.OnItemSelected( tabButton );
+            tabButton.onClick.Invoke();
             tabButton.ScrollToSelfImmediately( false );
             ShowInventory( true );
         }
