@@ -190,6 +190,7 @@ Go on. # Ana # Play_Ana_01
             var conversation = ConversationInScene(@"
 Stay a while, and listen to the long tale of the old mill by the river. # Ana # nowwise
 What brings you here? # Ana # Play_Ana_02
+The fire crackles.
 * [The moon.] -> moon
 * [The witch.] -> witch
 == moon ==
@@ -211,6 +212,8 @@ We should leave. # Bo # Play_Bo_04
 
             EngineLoop.PressKey(KeyCode.Space);
             Assert.True(RunNoting(seen, () => HudUi.DialoguePanel.gameObject.activeInHierarchy, 0.5f));
+            Assert.Equal("The witch.", HudUi.DialogueChoiceTwoText.text);     // the choices after an untagged line
+            Assert.True(HudUi.DialogueChoiceTwoButton.gameObject.activeSelf);
             EngineLoop.PressKey(KeyCode.Alpha2);
             Assert.True(RunNoting(seen, () => exited > 0));
             EngineLoop.Run(1f);
@@ -576,6 +579,9 @@ Here, take these. # Ana
             var line = Child<Slate.ActionClips.RunInkScriptLine>(Child<Slate.InkTrack>(group.transform, "Ink").transform, "Line");
             line.inkScriptName = "Forest"; line.inkScriptLine = "Ana: We are late."; line.wwiseEventName = "Play_Ana_Late";
             line.startTime = 0.5f; line.length = 1f;
+            var unnamed = Child<Slate.ActionClips.RunInkScriptLine>(line.transform.parent, "Unnamed");   // no script: not valid, not played
+            unnamed.inkScriptName = ""; unnamed.inkScriptLine = "Ana: Psst."; unnamed.wwiseEventName = "Play_Ana_Psst";
+            unnamed.startTime = 0.2f; unnamed.length = 0.2f;
             scene.SetActive(true);
             var play = Interactive<PlayCutsceneOnInteraction>(InteractionRoot(), "Cutscene trigger", InteractionAsset("Forest"), c =>
             {
@@ -602,6 +608,7 @@ Here, take these. # Ana
             Assert.True(HudUi.InGameHudPanel.gameObject.activeSelf);
             Assert.Equal(0u, fenlarix.rip.ui.UIElementsConfig.Instance.CurrentlyHiddenUIElements & hidden);
             Assert.False(cutscene.isActive);
+            Assert.DoesNotContain("Play_Ana_Psst", AkSoundEngine.PostedEvents);
             Assert.Equal(0, EngineLoop.ExceptionCount + EngineLoop.ErrorCount);
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Slate cutscene player (Cutscene): plays its groups' tracks' clips over game time on the
-// engine loop (OnInitialize once, OnEnter, OnUpdate, OnExit; OnReverse on Stop) and raises its start/stop events.
+// engine loop (valid clips only: OnInitialize once, OnEnter, OnUpdate, OnExit; OnReverse on Stop) and raises its start/stop events.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +61,7 @@ namespace Slate
             if (isActive) return;
             foreach (ActionClip clip in Clips())
             {
-                if (!clip.initialized) { clip.initialized = true; clip.valid = clip.Initialize(); }
+                if (!clip.initialized) { clip.initialized = true; clip.valid = clip.isValid && clip.Initialize(); }
                 clip.entered = clip.exited = false;
             }
             isActive = true;

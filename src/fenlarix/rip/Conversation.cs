@@ -257,12 +257,14 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
       // for each choice
       if (story.currentChoices.Count > 0)
       {
-        // Choices are attached to the node just read. ShowDialogueChoice reads them from the last
+        // Choices are attached to the node that will be shown: the one just read, or the last
+        // stored one when that line was not stored. ShowDialogueChoice reads them from the last
         // utterance, and StopLastLine keeps that utterance while choices exist.
+        ConversationNode choiceNode = result || utterances.Count == 0 ? node : utterances.Last();
         for (int i_choice = 0; i_choice < story.currentChoices.Count; i_choice++)
         {
           Choice newChoice = new Choice(story.currentChoices[i_choice].text, i_choice);
-          node.choices.Add(newChoice);
+          choiceNode.choices.Add(newChoice);
           Debug.Log("choice " + (i_choice + 1) + ". " + newChoice.subtitle);
         }
       }
