@@ -162,6 +162,29 @@ namespace Game.Tests
             AssertClean();
         }
 
+        [Fact]
+        public void PotionV2_AShortReagentListLeavesTheRestEmptyAndHintsShowDuringTheRound()
+        {
+            var stage = PotionV2Stage(60f, 1);
+            var config = ((EncounterStageConfigDataPotionV2SO)stage.data.configDataSO).data;
+            config.rawIngredients = config.rawIngredients.Take(2).ToArray();      // Spark and Lye for four slots
+            config.showHintsFromStart = true;
+            StartEncounter(stage, out var best, out _, out _);
+            Assert.True(PanelShown);
+            Assert.Equal("", Shown(Panel.transform.Find("Ingredients/Ingredient4/Name").GetComponent<Text>()));
+
+            Click(Slot("Spark"));
+            var hint = HUD.Instance.MessageNotificationController;
+            Assert.Equal("Activator", Shown((Text)Get(hint, "_messageTitleText")));
+            Assert.True(hint.transform.Find("Panel").gameObject.activeInHierarchy);
+            Click(Slot("Lye"));
+            EngineLoop.Run(1f);
+            Click(Action(3));
+            EngineLoop.Run(0.5f);
+            Assert.True(Running(best));
+            AssertClean();
+        }
+
         [Theory]
         [InlineData(false, 0, "Mandrake,Mandrake,Mandrake,Nightshade", null)]  // one Mind over: V1 allows none
         [InlineData(true, 1, "Spark,Potash", "Intermediate")]                 // balance -1 within a tolerance of 1
@@ -322,6 +345,11 @@ namespace Game.Tests
             game.ingredientButtonTemplate = Widget<IngredientButtonUI>("IngredientButton", "title");
             AddButton(game.ingredientButtonTemplate, "Add");
             game.targetConcoctionDisplayTemplate = Widget<TargetConcoctionUI>("Target", "title", "sellPrice");
+            var potency = Widget<PotencyFieldUI>("Potency");      // a target's field shows its effect's icon and "+n"
+            potency.potencyIcons = Enumerable.Range(0, 4).Select(i => (Texture)new Texture2D(4, 4, TextureFormat.RGBA32, false) { name = "Effect" + i }).ToList();
+            foreach (var part in new[] { typeof(RawImage), typeof(Text) }) new GameObject(part.Name, part).transform.SetParent(potency.transform, false);
+            potency.GetComponentInChildren<Text>().text = "?";
+            game.targetConcoctionDisplayTemplate.templatePotencyField = potency;
             game.currentConcoctionDisplayTemplate = Widget<CurrentConcoctionUI>("Current", "title");
             AddButton(game.currentConcoctionDisplayTemplate, "Sell");
             game.dataTemplate = Widget<PotionGameDataUI>("Data", "time", "reputation", "profit", "customer", "wealth", "influence");
@@ -347,6 +375,9 @@ namespace Game.Tests
             Assert.Equal(2, buttons.Length);
             var price = Shown(target.sellPrice);
             Assert.Equal("1d ¾", price);
+            var fields = target.GetComponentsInChildren<PotencyFieldUI>();
+            Assert.Equal(new[] { "+1", "+5" }, fields.Select(f => Shown(f.GetComponentInChildren<Text>())).ToArray());
+            Assert.Equal(new[] { "Effect0", "Effect1" }, fields.Select(f => f.GetComponentInChildren<RawImage>().texture?.name).ToArray());
 
             // The player reads the target's potencies and picks the three additions that make it.
             var recipe = Enumerable.Range(0, 8).Select(n => new[] { n & 1, (n >> 1) & 1, (n >> 2) & 1 }).First(picks =>
@@ -374,6 +405,7 @@ namespace Game.Tests
             {
                 EngineLoop.Run(5.1f);          // the customer's time runs out: none is banked
                 Sell(canvas);                  // an empty potion costs a customer's worth of time
+                Assert.Equal("-", Shown(data.profit));         // ... and earns nothing
             }
             EngineLoop.Step(0.02f);
 

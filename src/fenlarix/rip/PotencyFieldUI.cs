@@ -20,7 +20,7 @@ namespace fenlarix.rip
         {
             // Writes to the first RawImage found on this object or its children, and is skipped
             // when there is none.
-            RawImage ri = transform.GetComponentInChildren<RawImage>();
+            RawImage ri = transform.GetComponentInChildren<RawImage>(true);
             if (ri)
             {
                 ri.texture = image;
@@ -30,7 +30,7 @@ namespace fenlarix.rip
         public void SetText(string text)
         {
             // Uses the first Text found; nothing happens when there is none.
-            Text txt = transform.GetComponentInChildren<Text>();
+            Text txt = transform.GetComponentInChildren<Text>(true);
             if (txt)
             {
                 txt.text = text;

@@ -502,7 +502,7 @@ namespace fenlarix.rip
         int GetSellPrice()
         {
             //set to 0 if solution is empty (there is no current solution)
-            if (currentSolution.Potency.Count == 0)
+            if (currentSolution.GetSumTotalPotency() == 0)
             {
                 // An empty solution earns nothing, not even the minimum price below.
                 return 0;

@@ -182,8 +182,8 @@ public class PotionsUI : MonoBehaviour
 
     void SetupIngredientButton(Image ingredientImage, Image effectImage, Text nameText, UIPotionIngredientData uiPotionIngredientData)
     {
-        ingredientImage.sprite = uiPotionIngredientData.Icon;
-        nameText.text= uiPotionIngredientData.Name;
+        ingredientImage.sprite = uiPotionIngredientData?.Icon;
+        nameText.text= uiPotionIngredientData?.Name;
     }
 
     public void SetActionButton(int nIndex, PotionButtonId buttonId)
@@ -344,7 +344,7 @@ public class PotionsUI : MonoBehaviour
         {
             PotionsUIEmitter emitter = null;
 
-            if (emitters.TryGetValue(index, out emitter))
+            if (data != null && emitters.TryGetValue(index, out emitter))
             {
                 // PotencyEffect entry i drives ePotencyEffects value i, so the array order must
                 // follow that enum.
