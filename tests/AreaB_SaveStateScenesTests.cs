@@ -240,6 +240,15 @@ namespace Game.Tests
             GameState.Paused = false;
             Assert.Equal(1f, Time.timeScale);
             Assert.Contains("Resume_All_Fenlarix_Rip", AkSoundEngine.PostedEvents);
+
+            // A blocker destroyed without unblocking is released once CanPause is read.
+            var menu = new GameObject("MainMenu");
+            GameState.BlockPausing(menu, true);
+            UnityEngine.Object.Destroy(menu);
+            EngineLoop.Step(0.02f);
+            Assert.True(GameState.CanPause);
+            GameState.Paused = true;
+            Assert.Equal(0f, Time.timeScale);
         }
 
         // ---- B3 scene loading, B4 scene setup ----

@@ -259,6 +259,7 @@ namespace fenlarix.rip
                 Debug.LogErrorFormat("There's a Pause Blocker out there that didn't unblock pausing before getting destroyed! Go and find it!");
                 foreach (int index in toRemove)
                     pauseBlockers.RemoveAt(index);
+                canPause = pauseBlockers.Count == 0;
             }
         }
 
