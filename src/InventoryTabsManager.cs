@@ -162,8 +162,9 @@ public sealed class InventoryTabsManager : MonoBehaviour
     }
     else
     {
-      // Without remembered selection, the screen always reopens on objectives. SelectTab returns
-      // early if that tab is already current, but the button highlights are still reapplied.
+      // Without remembered selection, the screen always reopens on objectives. The current tab was
+      // already hidden by OnHide, so it is cleared to let SelectTab show objectives again.
+      this._currentInventoryTab = null;
       this.ShowObjectivesTab();
     }
   }
