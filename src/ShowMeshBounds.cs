@@ -51,6 +51,39 @@ public sealed class ShowMeshBounds : MonoBehaviour
 		render = this.GetComponent<Renderer>();
 	}
 
+	private void OnDestroy()
+	{
+		ReleaseBounds(meshBounds);
+		ReleaseBounds(rendererBounds);
+	}
+
+	private static void ReleaseBounds(Transform bounds)
+	{
+		if (bounds == null)
+		{
+			return;
+		}
+
+		Renderer boundsRenderer = bounds.GetComponent<Renderer>();
+		Material boundsMat = boundsRenderer != null ? boundsRenderer.sharedMaterial : null;
+		if (Application.isPlaying)
+		{
+			if (boundsMat != null)
+			{
+				Destroy(boundsMat);
+			}
+			Destroy(bounds.gameObject);
+		}
+		else
+		{
+			if (boundsMat != null)
+			{
+				DestroyImmediate(boundsMat);
+			}
+			DestroyImmediate(bounds.gameObject);
+		}
+	}
+
 	/// <summary>
 	/// This needs the mesh and Renderer found in Start; without them it throws every frame.
 	/// </summary>

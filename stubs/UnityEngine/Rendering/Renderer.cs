@@ -10,6 +10,7 @@ namespace UnityEngine
         bool instanced;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public Material sharedMaterial => m_Materials.Length > 0 ? m_Materials[0] : null;
         public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set { m_Materials = (Material[])(value ?? new Material[0]).Clone(); instanced = false; } }
 
         /// <summary>The renderer's own copies of its materials, made on first access.</summary>
