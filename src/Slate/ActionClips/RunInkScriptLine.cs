@@ -139,6 +139,9 @@ namespace Slate.ActionClips
 
         public void SetLine(string eventName, string character, string line, float start, float duration)
         {
+            wwiseEventName = eventName;
+            wwiseEventCharacter = character;
+            inkScriptLine = line;
             clipOffset = start;
             _length = duration;
         }
