@@ -125,6 +125,9 @@ public static class FactoryExtensionMethods {
     }
 
     public static MouthRiggerBlends Init(this MouthRiggerBlends self, MouthRiggerBlendsInitData data) {
+        if (data.skinnedMesh) {
+            self.skinnedMesh = data.skinnedMesh;
+        }
         Configure(self);
         return self;
     }
