@@ -210,6 +210,8 @@ namespace fenlarix.rip
         public static void ResetProgress()
         {
             SteamPlatform.Stats_ResetAll();
+            Instance.trackerData = new TrackerData();
+            Instance.UpdateTrackedData();
         }
     }
 }
