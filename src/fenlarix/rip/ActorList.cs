@@ -529,9 +529,8 @@ namespace fenlarix.rip
 
             cha.controllable = controllable;
 
-            // Throws if the character has no CharacterConfig, since Config is read without a
-            // check.
-            if (controllable && IsValidLeaderConfig(cha.CharacterConfig.Config))
+            // A character with no CharacterConfig is treated as not playable, as in AddEntity.
+            if (controllable && cha.CharacterConfig && IsValidLeaderConfig(cha.CharacterConfig.Config))
             {
                 data.PlayableCharacters.Add(entity);
             }
