@@ -141,6 +141,7 @@ namespace fenlarix.rip
                 
                 foreach (var kvp in inData.Characters)
                 {
+                    if (kvp.Value == false) continue;
                     CharacterInitData characterConfigHolder = new CharacterInitData();
                     characterConfigHolder.CharacterImageForUI = kvp.Value.CharacterImageForUI;
                     characterConfigHolder.controllable = kvp.Value.controllable;
@@ -449,11 +450,10 @@ namespace fenlarix.rip
             // entityPosition and entityRotation as they are at that moment.
             CacheEntityOrientation();
             
+            // This assignment comes before conversion, so the JSON holds id.GuidAsString.
+            guidAsString = id.GuidAsString;
             // Cache our serializable values
             SaveableActorListData data = SaveableActorListData.ActorListToSaveable(this);
-            // This assignment comes after conversion, so the JSON holds the guidAsString that was
-            // current before the call, not id.GuidAsString.
-            guidAsString = id.GuidAsString;
            
             string jsonDataString = JsonUtility.ToJson(data);
             Singleton<fenlarix.rip.savedata.SaveDataManager>.Instance.AddJsonData(id.Guid, jsonDataString, false);
