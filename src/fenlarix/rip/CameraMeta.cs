@@ -97,6 +97,8 @@ namespace fenlarix.rip
 			Vector3 boundary = Vector3.zero;
 			float hit = 0.0f;
 			Vector2 offset = Vector2.zero;
+			minima = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
+			maxima = new Vector2(float.NegativeInfinity, float.NegativeInfinity);
 			
 			// top left
 			ray.origin = position;
@@ -108,12 +110,11 @@ namespace fenlarix.rip
 				// project onto XZ plane
 				UnityEngine.Debug.DrawLine(ray.origin, boundary, Color.yellow, 60);
 				offset = MathsExtensionMethods.CartesianOffsetFromReferencePoint(plane, boundary, referencePoint);
-				// The first hit seeds the bounds; if top-left misses, the later corners compare
-				// against the previous minima and maxima instead of a fresh seed.
-				minima.x = offset.x;
-				maxima.x = offset.x;
-				minima.y = offset.y;
-				maxima.y = offset.y;
+				// Bounds start empty on each call; every corner that hits widens them.
+				minima.x = Mathf.Min (minima.x, offset.x);
+				maxima.x = Mathf.Max (maxima.x, offset.x);
+				minima.y = Mathf.Min (minima.y, offset.y);
+				maxima.y = Mathf.Max (maxima.y, offset.y);
 			}
 			
 			// top right
