@@ -382,6 +382,7 @@ namespace fenlarix.rip
 			// Feeds a target one frame ahead to the agent so keyboard movement still follows the
 			// navmesh.
 			routeToInfo.position = world_position;
+			routeToInfo.isValid = true;
 			RouteTo();
 		}
 
