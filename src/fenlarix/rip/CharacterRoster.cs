@@ -159,7 +159,7 @@ namespace fenlarix.rip {
 				}
 
 				// Leadership needs isLeader and a config ActorList accepts for a leader.
-				if(valid && traitData.isLeader && ActorList.IsValidLeaderConfig(traitData.actorConfig) && traitData.entity) {
+				if(valid && traitData.isLeader && ActorList.IsValidLeaderConfig(traitData.customConfig != null ? ActorConfig.Custom : traitData.actorConfig) && traitData.entity) {
 					valid = aList.SetLeader(traitData.entity);
 				}
 
