@@ -92,11 +92,11 @@ namespace fenlarix.rip
 		void ProcessDeactivation()
 		{
 			Animator animator = GetComponent<Animator>();
-			// Requires an Animator here, although Reset and the result methods treat it as
-			// optional.
-			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
+			// The Animator is optional, as in Reset and the result methods; without one only the
+			// fallback timer applies.
+			AnimatorStateInfo info = animator ? animator.GetCurrentAnimatorStateInfo(0) : default(AnimatorStateInfo);
 						
-			if (eReticuleState.eRS_DeactivationPending == state)
+			if (animator && eReticuleState.eRS_DeactivationPending == state)
 			{
 				// Waits for the result animation to start before watching for it to return to an
 				// idle state.
@@ -105,7 +105,7 @@ namespace fenlarix.rip
 					state = eReticuleState.eRS_Deactivating;
 				}
 			}
-			else if (eReticuleState.eRS_Deactivating == state)
+			else if (animator && eReticuleState.eRS_Deactivating == state)
 			{
 				if (info.IsName("None") || info.IsName("Empty"))
 				{
