@@ -87,7 +87,7 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
       {
         for (int j = 0; j < cameraOverrideArray.Length; j++)
         {
-          var camera = cameraOverrideArray[j].cameraSO.Instance?.Camera;
+          var camera = cameraOverrideArray[j].cameraSO?.Instance?.Camera;
           if (camera != null && !string.IsNullOrEmpty(cameraOverrideArray[j].cameraTag))
           {
             cameraMap.Add(cameraOverrideArray[j].cameraTag, cameraOverrideArray[j].cameraSO?.Instance?.Camera);
@@ -481,6 +481,7 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
 
   public void ExitConversation()
   {
+    if (!conversationIsRunning) return;
     var delay = 0f;
     if (useFadeoutOnEnd)
     {
