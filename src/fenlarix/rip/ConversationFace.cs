@@ -114,8 +114,9 @@ namespace fenlarix.rip
 			else
 			{
 				lookAtTargetWeight = 0;
-				// Needs head, which is null when no transform matches HeadFallbackName.
-				lookAtCurrent = Vector3.Lerp(lookAtCurrent, head.position + head.forward, STOP_LOOKAT_LERP_SPEED * Time.deltaTime);
+				// Uses this transform when no transform matches HeadFallbackName.
+				Transform lookFrom = head ? head : transform;
+				lookAtCurrent = Vector3.Lerp(lookAtCurrent, lookFrom.position + lookFrom.forward, STOP_LOOKAT_LERP_SPEED * Time.deltaTime);
 				lookAtCurrentWeight = Mathf.Lerp(lookAtCurrentWeight, lookAtTargetWeight, STOP_LOOKAT_WEIGHT_LERP_SPEED * Time.deltaTime);
 			}
 
