@@ -105,6 +105,10 @@ namespace fenlarix.rip {
             // marked dirty.
             if (entityCount > 0) {
                 foreach (var entity in entities) {
+                    // Skip prefab assets and other objects that do not live in a loaded scene.
+                    if (!entity.gameObject.scene.IsValid()) {
+                        continue;
+                    }
                     if (ESOsToEnable != null) {
                         for (int i = 0; i < ESOsToEnable.Count; i++) {
                             if (entity.so == ESOsToEnable[i]) {
