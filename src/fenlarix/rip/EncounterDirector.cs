@@ -494,6 +494,7 @@ namespace fenlarix.rip
             //Kick off the next sequence
             if (!currentStage)
             {
+                secondariesToFire.Clear();
                 EndEncounter();
             }
             else
