@@ -387,6 +387,7 @@ namespace fenlarix.rip
             switch (level)
             {
                 case 1:
+                    dynamicMusicLevel = level;
                     AkSoundEngine.PostEvent(AkEventId.PLAY_POTIONS_STAGE_LOOP_STAGE_1, gameObject);
                     break;
 
@@ -461,7 +462,8 @@ namespace fenlarix.rip
                 int doneStage = dataSO.Stage - 1;
                 string tag = $"Stage{doneStage}Done";
                 PlayOneShot(tag, true, true);
-                currentResult = dataSO.GetResult(doneStage - 1, false);
+                if (doneStage > 0)
+                    currentResult = dataSO.GetResult(doneStage - 1, false);
             }
             // test for mix salvage 
             else
