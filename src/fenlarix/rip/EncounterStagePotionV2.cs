@@ -617,6 +617,7 @@ namespace fenlarix.rip
         {
             if(crucibleCracked)
             {
+                currentResult = eEncounterStageResult.RoundLose;
                 return;
             }
 
@@ -865,8 +866,8 @@ namespace fenlarix.rip
 
         public void ThrowConcoction()
         {
-            // Throw submits the last result from CheckConcoction. Before any mix this is
-            // RoundLose.
+            // Throw submits the last result from CheckConcoction, or RoundLose once the flask has
+            // cracked. Before any mix this is RoundLose.
             ResolveRound(currentResult);
         }
 
