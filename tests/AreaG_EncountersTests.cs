@@ -424,11 +424,13 @@ namespace Game.Tests
             Set(data, "cardType", type);
             Set(data, "reversed", reversed);
             Set(data, "cardFaceTexture", Filled(2, 2, Color.white));
-            return new CardConfig { cardDataSO = data, inkFile = new TextAsset(comment) };
+            return new CardConfig { cardDataSO = data, inkFile = comment == null ? null : new TextAsset(comment) };
         }
 
-        [Fact]
-        public void G4_TarotReadingDealsPicksExaminesAndPlacesEachCard()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]     // a card with no comment of its own is placed without one
+        public void G4_TarotReadingDealsPicksExaminesAndPlacesEachCard(bool starComment)
         {
             Scene();
             var cameras = Inactive("Cameras");                              // the scene's camera director, its main camera and the table camera
@@ -462,7 +464,7 @@ namespace Game.Tests
                 deckCamMarker = Marker("DeckView", new Vector3(0, 2, -1)), boardCamMarker = Marker("BoardView", new Vector3(0, 3, 1)),
                 conversationSO = ConversationInScene(out var conversation), cardDeckSize = 5, tarotCardTemplate = template,
                 cardDrawOrder = new[] { Card(eTarotCard.TarotCard_Death, false, "Death. A change comes. # Witch"),
-                                        Card(eTarotCard.TarotCard_Star, true, "The Star. Reversed. # Witch") },
+                                        Card(eTarotCard.TarotCard_Star, true, starComment ? "The Star. Reversed. # Witch" : null) },
                 examinationMarker = Marker("Examine", new Vector3(0, 1, 0)), tempDeckMarker = Marker("Deck", new Vector3(0, 0, 0)),
                 boardPositionMarkers = board,
             };
@@ -483,14 +485,17 @@ namespace Game.Tests
                 EngineLoop.PressMouseButton(0);
                 EngineLoop.Step(1 / 60f);
                 EngineLoop.SetRaycastHit(null);
-                Assert.True(EngineLoop.RunUntil(() => Subtitle() != "", 3), "pick " + pick); // examined: the witch comments
-                comments.Add(Subtitle());
-                Assert.True(EngineLoop.RunUntil(() => !((IInteraction)conversation).Running, 10));
+                if (pick == 0 || starComment)
+                {
+                    Assert.True(EngineLoop.RunUntil(() => Subtitle() != "", 3), "pick " + pick); // examined: the witch comments
+                    comments.Add(Subtitle());
+                    Assert.True(EngineLoop.RunUntil(() => !((IInteraction)conversation).Running, 10));
+                }
                 placed.Add(card);
             }
             Assert.True(EngineLoop.RunUntil(() => !Running(director), 5));
 
-            Assert.Equal(new[] { "Witch: Death. A change comes.", "Witch: The Star. Reversed." }, comments);
+            Assert.Equal(new[] { "Witch: Death. A change comes.", "Witch: The Star. Reversed." }.Take(starComment ? 2 : 1), comments);
             Assert.Equal(new[] { eTarotCard.TarotCard_Death, eTarotCard.TarotCard_Star }, placed.Select(c => c.Face));
             Assert.Equal(board[0].position, placed[0].transform.position);
             Assert.Equal(board[1].position, placed[1].transform.position);

@@ -334,11 +334,15 @@ namespace fenlarix.rip
         private void PlayCardComment(eTarotCard cardType)
         {
             Ink.Runtime.Story story = null;
-            // When the card type has no one-shot comment, no story plays, OnCardCommentDone is
-            // never called and the state stays Examinining.
+            // When the card type has no one-shot comment, no story plays and OnCardCommentDone is
+            // called directly.
             if (dataSO.GetOneShot(cardType, out story))
             {
                 PlayStory(story, OnCardCommentDone);
+            }
+            else
+            {
+                OnCardCommentDone(null);
             }
         }
 
