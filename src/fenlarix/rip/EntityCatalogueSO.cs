@@ -129,9 +129,12 @@ namespace fenlarix.rip
                 for(int i = 0; i < characterConfigList.Count; i++)
                 {
                     characterConfigs[characterConfigList[i].GuidAsString] = characterConfigList[i];
-                    // Keyed by asset reference; a null asset in the list would throw here, and one
+                    // Keyed by asset reference; an entry with no asset is left out of this map, and one
                     // asset listed under two GUIDs keeps the last GUID.
-                    characterConfigGUIDs[characterConfigList[i].characterConfigSettingsSO] = characterConfigList[i].GuidAsString;
+                    if (characterConfigList[i].characterConfigSettingsSO != null)
+                    {
+                        characterConfigGUIDs[characterConfigList[i].characterConfigSettingsSO] = characterConfigList[i].GuidAsString;
+                    }
                 }
             }
         }
@@ -145,7 +148,10 @@ namespace fenlarix.rip
                 for (int i = 0; i < runtimeAnimatorControllerList.Count; i++)
                 {
                     runtimeAnimatorControllers[runtimeAnimatorControllerList[i].GuidAsString] = runtimeAnimatorControllerList[i];
-                    runtimeAnimatorControllerGUIDs[runtimeAnimatorControllerList[i].controller] = runtimeAnimatorControllerList[i].GuidAsString;
+                    if (runtimeAnimatorControllerList[i].controller != null)
+                    {
+                        runtimeAnimatorControllerGUIDs[runtimeAnimatorControllerList[i].controller] = runtimeAnimatorControllerList[i].GuidAsString;
+                    }
                 }
             }
         }
@@ -159,7 +165,10 @@ namespace fenlarix.rip
                 for (int i = 0; i < chapterList.Count; i++)
                 {
                     chapters[chapterList[i].GuidAsString] = chapterList[i];
-                    chapterGUIDs[chapterList[i].chapter] = chapterList[i].GuidAsString;
+                    if (chapterList[i].chapter != null)
+                    {
+                        chapterGUIDs[chapterList[i].chapter] = chapterList[i].GuidAsString;
+                    }
                 }
             }
         }
@@ -173,7 +182,10 @@ namespace fenlarix.rip
                 for (int i = 0; i < timeOfDayList.Count; i++)
                 {
                     timeOfDaySOs[timeOfDayList[i].GuidAsString] = timeOfDayList[i];
-                    timeOfDayGUIDs[timeOfDayList[i].timeOfDay] = timeOfDayList[i].GuidAsString;
+                    if (timeOfDayList[i].timeOfDay != null)
+                    {
+                        timeOfDayGUIDs[timeOfDayList[i].timeOfDay] = timeOfDayList[i].GuidAsString;
+                    }
                 }
             }
         }
