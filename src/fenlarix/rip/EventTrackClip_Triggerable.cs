@@ -9,6 +9,9 @@ namespace fenlarix.rip {
 			// The resolved component only locates the GameObject; every ITriggerable on it fires,
 			// not just this one.
 			MonoBehaviour monoBehaviour = triggerable.Resolve(resolver);
+			if (monoBehaviour == null) {
+				return;
+			}
 			ITriggerable[] triggerables = monoBehaviour.GetComponents<ITriggerable>();
 			// Return values from OnTrigger are ignored, so a triggerable reporting false does not
 			// stop the others.
