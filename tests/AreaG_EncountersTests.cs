@@ -320,7 +320,8 @@ namespace Game.Tests
             return new TriggerAKEventData { newEvent = handler };
         }
 
-        static StageSequenceSO CombatStage(string name, EntitySO hero, EntitySO antagonist, int heroHealth, int antagonistHealth, int dodgesToDraw = -1)
+        static StageSequenceSO CombatStage(string name, EntitySO hero, EntitySO antagonist, int heroHealth, int antagonistHealth, int dodgesToDraw = -1,
+            ePromptType prompt = ePromptType.ActiveReload)
         {
             var config = Asset<EncounterStageConfigDataCombatSO>(name + "Config");
             config.data = new EncounterStageConfigDataCombat
@@ -328,7 +329,7 @@ namespace Game.Tests
                 heroESO = hero, antagonistESO = antagonist, heroStartHealth = heroHealth, antagonistStartHealth = antagonistHealth,
                 dodgesRemainingUntilDrawGame = dodgesToDraw, combatStage1AKEvent = Music("Stage1"), combatStage2AKEvent = Music("Stage2"),
                 combatStage3AKEvent = Music("Stage3"), combatStageWinAKEvent = Music("Win"), combatStageLoseAKEvent = Music("Lose"),
-                combatStageDrawAKEvent = Music("Draw"),
+                combatStageDrawAKEvent = Music("Draw"), promptType = prompt,
             };
             return Stage(name, EncounterStageType.Combat, config);
         }
@@ -405,6 +406,34 @@ namespace Game.Tests
             Assert.Contains(lose ? AkEventId.PLAY_COMBAT_BAR_HIT_FAIL : AkEventId.PLAY_COMBAT_BAR_HIT_DODGE, AkSoundEngine.PostedEvents);
             Assert.True(director.GetBlackboardValue("FightWon", ref fightWon));
             Assert.Equal(0, fightWon);
+            AssertClean();
+        }
+
+        [Fact]
+        public void G3_AQuickTimePromptLeftUnclickedHitsTheHeroAndTheFightIsLost()
+        {
+            Scene();
+            new GameObject("Cameras").AddComponent<CameraDirector>();
+            var hero = Fighter("Lucy", out var heroSO);
+            Fighter("Witch", out var witchSO);
+            new GameObject("testSpot");                                      // the point the strike prompt tracks
+            foreach (eCombatPromptType type in Enum.GetValues(typeof(eCombatPromptType)))
+            {
+                var prompt = Inactive("Prompt" + type);
+                Set(Set(prompt.AddComponent<CombatPrompt>(), "combatPromptType", type), "parts", new List<CombatPrompt.CombatPromptPart>());
+                prompt.SetActive(true);
+            }
+            var fight = CombatStage("Duel", heroSO, witchSO, heroHealth: 1, antagonistHealth: 3, prompt: ePromptType.QTE);
+            var ran = new List<string>();
+            fight.data.onLose = InteractionStage("CarriedOff", Delay("CarriedOff", 30f, out var carried));
+            ((IInteraction)carried).OnInteractionStarted += i => ran.Add("CarriedOff");
+            var director = Director(new EncounterDirectorData { sequenceHead = fight }, InteractionTrigger.CustomStart, out _);
+
+            Assert.True(((IInteraction)director).OnCustomStart());
+            Assert.True(EngineLoop.RunUntil(() => ran.Count > 0, 10));
+
+            Assert.Equal("Lose", AkSoundEngine.States["FightMusic"]);
+            Assert.Equal("Dead", hero.Played.Last());
             AssertClean();
         }
 

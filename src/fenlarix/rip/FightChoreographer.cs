@@ -768,6 +768,10 @@ namespace fenlarix.rip
                 case eParticipantState.Attack:  // should be incorporated into BeginAttack
                     // Attack stays until a result arrives from the prompt. While it is Pending the
                     // antagonist keeps waiting in this state.
+                    if ((dataCache.promptType == ePromptType.QTE) && (combatRoundResult == eCombatRoundResult.Pending))
+                    {
+                        combatRoundResult = PollQTEPrompt();
+                    }
                     JudgeAntagonistAttack();
                     break;
 
