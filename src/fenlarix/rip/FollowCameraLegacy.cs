@@ -157,11 +157,11 @@ namespace fenlarix.rip {
 				}
 
 				// Half the widened view's extra width in viewport units; a pan limit of 0 gives 0
-				// here and a division by zero below.
+				// here, so no initial pan is applied.
 				float horizontalWidth = (GetNewHorizontalWidthFromPanLimit(GetCamera)-1.0f)/2.0f;
 				// Maps the target's distance from screen centre onto the pan range, e.g. target at
 				// 0.75 with half-width 0.25 gives -CameraPanLimit.
-				CurrentOffsetVanishingPointValue = -1.0f*(viewportPos.x-0.5f) * CameraPanLimit / horizontalWidth;
+				CurrentOffsetVanishingPointValue = (horizontalWidth != 0.0f) ? -1.0f*(viewportPos.x-0.5f) * CameraPanLimit / horizontalWidth : 0.0f;
 			}
 		}
 
@@ -493,14 +493,18 @@ namespace fenlarix.rip {
 				// Reset first so a camera without settings gets the initial tracking mode back.
 				PanCameraTracking = defaultPanCameraTracking;
 				if(cameraCameraSettings){
-					if(cameraCameraSettings.BackgroundImage && Shader.GetGlobalTexture("_BackgroundImage")!=cameraCameraSettings.BackgroundImage){
-						Shader.SetGlobalTexture("_BackgroundImage", cameraCameraSettings.BackgroundImage);
+					if(cameraCameraSettings.BackgroundImage){
+						if(Shader.GetGlobalTexture("_BackgroundImage")!=cameraCameraSettings.BackgroundImage){
+							Shader.SetGlobalTexture("_BackgroundImage", cameraCameraSettings.BackgroundImage);
+						}
 						// A per-camera image that is set stops the default image from replacing it
 						// below.
 						ChangeBackgroundImage = false;
 					}
-					if(cameraCameraSettings.BackgroundShadowImage && Shader.GetGlobalTexture("_BackgroundShadowImage")!=cameraCameraSettings.BackgroundShadowImage){
-						Shader.SetGlobalTexture("_BackgroundShadowImage", cameraCameraSettings.BackgroundShadowImage);
+					if(cameraCameraSettings.BackgroundShadowImage){
+						if(Shader.GetGlobalTexture("_BackgroundShadowImage")!=cameraCameraSettings.BackgroundShadowImage){
+							Shader.SetGlobalTexture("_BackgroundShadowImage", cameraCameraSettings.BackgroundShadowImage);
+						}
 						ChangeShadowImage = false;
 					}
 					UseBackdrop = cameraCameraSettings.UseBackdrop;
