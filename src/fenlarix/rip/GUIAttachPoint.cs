@@ -31,7 +31,7 @@ namespace fenlarix.rip
 				if (null != marker)
 					return marker.position;
 				else
-					return offsetBone.position + localPosition;
+					return ((offsetBone) ? offsetBone : transform).position + localPosition;
 			}
 		}
 
