@@ -56,7 +56,8 @@ namespace fenlarix.rip
             {
                 if (Instance.gameStateData != null)
                 {
-                    Instance.gameStateData.CurrentTimeOfDay = null;
+                    Instance.gameStateData.CurrentTimeOfDay = value;
+                    GameState.SaveGameStateData();
                 }
             } 
         }
