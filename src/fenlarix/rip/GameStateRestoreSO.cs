@@ -94,7 +94,7 @@ namespace fenlarix.rip
 
                 // A struct from Find without a match has a default chapter, so a match is
                 // recognised by comparing chapter; otherwise the default time is used.
-                TimeOfDaySO chemistTime = (chapterTimeOfDay.chapter == chapter ? chapterTimeOfDay.timeOfDayStack[0] : this.chemistTimeOfDayDefault);
+                TimeOfDaySO chemistTime = (chapter != null && chapterTimeOfDay.chapter == chapter ? chapterTimeOfDay.timeOfDayStack[0] : this.chemistTimeOfDayDefault);
                 // The result is always two entries: the stack's first entry followed by the
                 // Chemist time. It needs a non-empty stack already present.
                 gameStateData.CurrentTimeOfDayStack = new TimeOfDaySO[2] {
