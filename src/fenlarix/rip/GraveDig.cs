@@ -107,6 +107,7 @@ namespace fenlarix.rip
             Graphics.Blit(plateInitialTexture, plateRenderTexture);
             startPlateAlphaVal = GetPlateMaskPercentage();
             lastPlateAlphaVal = startPlateAlphaVal;
+            characterInNameShown = 0;
 
             if (renderTextures != null)
             {
