@@ -410,8 +410,8 @@ namespace fenlarix.rip
 
             if (button)
             {
-                // Looks for Text on the Button object itself, not on its children.
-                Text text = button.GetComponent<Text>();
+                // Looks for Text on the Button object or its children.
+                Text text = button.GetComponentInChildren<Text>();
 
                 if (text)
                 {
