@@ -752,6 +752,10 @@ namespace fenlarix.rip
                 result = result >= _knownIngredients.Count ? 0 : result;
                 result = result < 0 ? _knownIngredients.Count-1 : result;
             }
+            else
+            {
+                result = 0;
+            }
 
             return _knownIngredients[result];
         }
