@@ -126,8 +126,9 @@ namespace fenlarix.rip {
 		}
 
 		private void CreateWWiseClip(GameObject actor) {
-			// A new clip is created each play, replacing any earlier reference without stopping
-			// it.
+			// A new clip is created each play; any earlier clip is stopped before its reference
+			// is replaced.
+			Stop();
 			wwiseClip = new WwiseClip(data.wwiseEventName, data.wwiseEventCharacter, actor);
 		}
 
