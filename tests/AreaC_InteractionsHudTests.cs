@@ -292,6 +292,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void C2_AUiStartedBlockingInteractionReleasesTheActorsUnderItsObjectWhenItEnds()
+        {
+            MoviePlayer();
+            var root = Level();
+            var so = So();
+            var movie = Interactive<MovieInteraction>(root.transform, "Portrait", so, ("startOn", InteractionTrigger.StartOnUI),
+                ("_blocksMovement", true), ("_videoClip", new VideoClip { name = "Portrait", length = 1 }));
+            var sitter = new GameObject("Sitter", typeof(Animator), typeof(NavMeshAgent)).AddComponent<LocomotionSimpleAgent>();
+            sitter.transform.SetParent(movie.transform, false);
+            With<Actor>(sitter.gameObject, ("actor", sitter));
+            root.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(Launched, 5));
+
+            Assert.True(movie.GetComponent<InteractableObject>().OnUISelect(so.Interaction));
+            Assert.True(sitter.MovementBlocked);
+            Assert.True(EngineLoop.RunUntil(() => so.TimesCompleted == 1, 5));
+            Assert.False(sitter.MovementBlocked);
+            Assert.Equal(0, EngineLoop.ExceptionCount);
+        }
+
+        [Fact]
         public void C2_EachTriggerTypeStartsOnlyByItsOwnRoute()
         {
             var root = Level();

@@ -87,9 +87,9 @@ namespace fenlarix.rip
                 {
                     string debugMsg = string.Format("Hmmm - interaction {0} doesn't seem to have an IInteraction interface)", interaction.name);
                     Debug.Log(debugMsg);
+                    continue;
                 }
-                // A null interface is only logged, and this call then throws, stopping the
-                // remaining wrappers from waking.
+                // A null interface is only logged and skipped, so the remaining wrappers still wake.
                 ii.OnAwake();
             }
             
@@ -291,10 +291,17 @@ namespace fenlarix.rip
         void InteractionExited(IInteraction interaction)
         {
             interaction.OnInteractionExited -= InteractionExited;
-            // Only actors recorded as interactors are released here; child actors blocked at start
-            // stay blocked until the player leaves the radius.
+            // Actors recorded as interactors and child actors blocked at start are released here.
             if (interaction.BlockingMovement)
             {
+                foreach (Actor actor in actors)
+                {
+                    IActor a = actor.Get();
+                    if (a != null)
+                    {
+                        a.MovementBlocked = false;
+                    }
+                }
                 foreach (Actor actor in interactors)
                 {
                     IActor a = actor.Get();
