@@ -137,8 +137,11 @@ namespace fenlarix.rip
             {
                 InteractionSO[] inhibitors = _interactionSO.Inhibitors;
 
-                if (inhibitors != null)
+                if (inhibitors != null && !_checkingInhibitors)
                 {
+                    _checkingInhibitors = true;
+                    try
+                    {
                     foreach (InteractionSO inhibitorSO in inhibitors)
                     {
                         // Null entries and inhibitors with no live Interaction are ignored; any
@@ -151,6 +154,11 @@ namespace fenlarix.rip
                         {
                             return true;
                         }
+                    }
+                    }
+                    finally
+                    {
+                        _checkingInhibitors = false;
                     }
                 }
 
@@ -527,9 +535,8 @@ namespace fenlarix.rip
                 && _interactionSO.Aggregates.Length > 0
                 && completedAggregates.Count > 0)
             {
-                // A negative required count (all needed) passes as soon as one aggregate has
-                // completed.
-                if (completedAggregates.Count >= _interactionSO.NumAggregatesRequired)
+                // Uses the same required count as AggregatesComplete.
+                if (AggregatesComplete)
                 {
                     Get().OnAggregateEnd(interaction);
                 }
@@ -594,6 +601,8 @@ namespace fenlarix.rip
         private bool runOncePerLoad;
 
         private bool _isInitialised;
+
+        private bool _checkingInhibitors;
 
         [SerializeField] private List<MonoBehaviour> triggerEventsOnStart = new List<MonoBehaviour>();
         [SerializeField] private List<MonoBehaviour> triggerEventsOnEnd = new List<MonoBehaviour>();
