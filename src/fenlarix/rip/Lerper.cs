@@ -212,7 +212,7 @@ namespace fenlarix.rip {
 				float progress = (float)timer/(float)lerpTime;
 
 				// Lerp position
-				transform.position = Vector3.Slerp( start.position, target.position, progress );
+				transform.position = Vector3.Lerp( start.position, target.position, progress );
 
 				// Lerp rotation
 				transform.rotation = Quaternion.Slerp( start.rotation, target.rotation, progress );
