@@ -48,7 +48,8 @@ namespace fenlarix.rip
                 collection.Markers.Where(m => !existing.Contains(m));
 
             foreach (var i in toDestroy) {
-                Destroy( markers[i].gameObject );
+                if (Application.isPlaying) Destroy( markers[i].gameObject );
+                else DestroyImmediate( markers[i].gameObject );
             }
             foreach (var m in toCreate) {
                 m.Instantiate(transform);
