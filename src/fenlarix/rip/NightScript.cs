@@ -32,6 +32,7 @@ namespace fenlarix.rip
         /// </summary>
         private List<Renderer> cachedRenderers = new List<Renderer>(128);
         private List<Material> cachedMaterials = new List<Material>(128);
+        private Dictionary<Renderer, Material[]> originalMaterials = new Dictionary<Renderer, Material[]>(128);
 
         void OnEnable()
         {
@@ -82,6 +83,11 @@ namespace fenlarix.rip
 
             // Reading materials makes a per-renderer material copy, so the tint does not change
             // the shared assets.
+            foreach (var r in cachedRenderers) {
+                if (r && !originalMaterials.ContainsKey(r)) {
+                    originalMaterials[r] = r.sharedMaterials;
+                }
+            }
             TintAlbedo(cachedRenderers, NightColour);
         }
 
@@ -94,7 +100,10 @@ namespace fenlarix.rip
         {
             foreach (var r in renderers) {
                 // Puts the shared materials back in place of the tinted copies.
-                r.materials = r.sharedMaterials;
+                Material[] original;
+                if (r && originalMaterials.TryGetValue(r, out original)) {
+                    r.sharedMaterials = original;
+                }
             }
         }
 
