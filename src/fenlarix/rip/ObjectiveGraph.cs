@@ -174,12 +174,12 @@ namespace fenlarix.rip
                 objData.Load();
                 foreach ( var task in objData.Tasks )
                 {
-                    // Null tasks are skipped for loading but still added to the list passed on.
+                    // Null tasks are skipped for loading and are not added to the list passed on.
                     if ( task is null )
                         continue;
                     task.Load();
+                    newlyAdded.Add(task);
                 }
-                newlyAdded.AddRange(objData.Tasks);
             }
             AddTaskInteractions( newlyAdded);
         }
