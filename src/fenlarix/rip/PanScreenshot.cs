@@ -181,10 +181,12 @@ namespace fenlarix.rip
 				}
 			}
 			
+			List<bool> characterRenderersEnabled = new List<bool>();
 			if (!ShowCharacters)
 			{
 				foreach (Renderer characterChildRenderer in characterChildrenRenderers)
 				{
+					characterRenderersEnabled.Add(characterChildRenderer.enabled);
 					characterChildRenderer.enabled = false;
 				}
 			}
@@ -272,9 +274,9 @@ namespace fenlarix.rip
 
 			if (!ShowCharacters)
 			{
-				foreach (Renderer characterChildRenderer in characterChildrenRenderers)
+				for (int i = 0; i < characterChildrenRenderers.Count; ++i)
 				{
-					characterChildRenderer.enabled = true;
+					characterChildrenRenderers[i].enabled = characterRenderersEnabled[i];
 				}
 			}
 
@@ -306,6 +308,7 @@ namespace fenlarix.rip
 			ScreenshotList.Add(screenshotName);
 
 			var bytes = screenshotTexture.EncodeToPNG();
+			Destroy(screenshotTexture);
 			System.IO.File.WriteAllBytes(screenshotName, bytes);
 			++ScreenshotCount;
 
