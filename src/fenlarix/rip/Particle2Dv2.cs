@@ -73,9 +73,9 @@ namespace fenlarix.rip
             SetAlpha(data.startAlpha);
 
             Vector2 normalizedVelocity = data.velocity.normalized;
-            // Swapping the components gives (y, x), the mirror of the direction. The sign of
+            // (y, -x) is the direction turned a quarter turn clockwise, its right-hand side. The sign of
             // lateralTravel chooses the side.
-            data.velocityRight = new Vector2(normalizedVelocity.y, normalizedVelocity.x);
+            data.velocityRight = new Vector2(normalizedVelocity.y, -normalizedVelocity.x);
 
             // truePosition follows the straight path, and the lateral offset is added on top only
             // for display.
