@@ -262,8 +262,8 @@ namespace fenlarix.rip
             
             // Speed lies between one and two times particleSpeed.
             float fMagnitude = particleSpeed + UnityEngine.Random.Range(0, particleSpeed);
-            // Velocity starts pointing up and is rotated by emitterDirection.
-            data.velocity = Rotate(new Vector2(0, fMagnitude), emitterDirection);
+            // Velocity starts pointing up and is rotated clockwise by emitterDirection.
+            data.velocity = Rotate(new Vector2(0, fMagnitude), -emitterDirection);
 
             data.maxTravel = maxTravelDistance;
             data.progressLimit = travelLimit;
