@@ -122,9 +122,11 @@ namespace fenlarix.rip
                 dataDisplay.SetReputation(((int)(currentReputation*100.0f)).ToString());
                 dataDisplay.SetInfluence(((int)(customerInfluence*100.0f)).ToString());
 
-                // Only customerTimer counts down, and it is clamped at 0. Whatever remains is
-                // banked into timer when the next round starts.
+                // customerTimer counts down first, and it is clamped at 0. Once it is spent, time
+                // comes off timer instead. Whatever remains is banked into timer when the next
+                // round starts.
                 customerTimer -= Time.deltaTime;
+                timer += Mathf.Min(0.0f, customerTimer);
                 customerTimer = Mathf.Max(0.0f, customerTimer);
                 if (timer <= 0.0f)
                 {
