@@ -43,12 +43,19 @@ namespace fenlarix.rip
 
         /// <summary>
         /// Clearing the array first makes MakeEmitters build a fresh set from the new template. The
-        /// old instances stay parented under this object.
+        /// old instances are destroyed before the array is cleared.
         /// </summary>
         public void SetEmitterTemplate(ParticleEmitter2DV2 inTemplate)
         {
             emitterTemplate = inTemplate;
             // re-emit with new sprites
+            foreach (var oldEmitter in emitters)
+            {
+                if (null != oldEmitter)
+                {
+                    Destroy(oldEmitter.gameObject);
+                }
+            }
             emitters = new ParticleEmitter2DV2[4];
             MakeEmitters();
         }
