@@ -47,6 +47,7 @@ namespace fenlarix.rip {
             Camera cam = playerData as Camera;
             bool earlyOut = false;
             if (cam == null) { return; }
+            director (playable);
             if (cameraTools?.IsBackgroundTimeline == isBackgroundTimeline) { return; }
 
             for (int i = 0; i < inputCount; ++i) {
