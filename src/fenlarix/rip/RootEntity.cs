@@ -39,7 +39,7 @@ namespace fenlarix.rip
 			Entity instance = entitySO.Instance;
 			// This return comes before refCounted is set, so the destroyed copy never removes the
 			// registration of the instance that stays.
-			if (instance != null && instance != gameObject)
+			if (instance != null && instance != entity)
 			{
 				Destroy(entity.gameObject);
 				return;
