@@ -233,9 +233,10 @@ namespace fenlarix.rip
             string msg = string.Format("Unloading Scene {0} ...", sceneName);
             Debug.Log(msg);
 
+            bool tookChicken = false;
             if (!ignoreChicken) {
                 // Dependent on cleaning up other loading scenes before this call
-                while (Interlocked.CompareExchange(ref this.rubberChickenHeld, 1, 0) != 0 && loadedScenesStatus.Where(s => s.Value == SceneLoadStatus.eSLS_Loaded).Count() < 2) {
+                while (!(tookChicken = Interlocked.CompareExchange(ref this.rubberChickenHeld, 1, 0) == 0) && loadedScenesStatus.Where(s => s.Value == SceneLoadStatus.eSLS_Loaded).Count() < 2) {
                     yield return null;
                 }
             }
@@ -256,9 +257,8 @@ namespace fenlarix.rip
             msg = string.Format("Unloading of Scene {0} complete", sceneName);
             Debug.Log(msg);
 
-            // The lock is released even when it was not taken, which can free a lock held by
-            // another coroutine.
-            if (!ignoreChicken) {
+            // The lock is released only when this call took it.
+            if (tookChicken) {
                 Interlocked.Exchange(ref this.rubberChickenHeld, 0);
             }
         }
