@@ -179,6 +179,7 @@ namespace fenlarix.rip
 				return false;
 
 			isRunning = true;
+			conversationEnded = false;
 
 			float delay = 0f;
 			if (useFadeoutBookends && useFadeoutOnStart)
@@ -453,7 +454,11 @@ namespace fenlarix.rip
 					LocomotionSimpleAgent loco = character.Locomotion;
 
 					if (!loco)
+					{
+						if (AnimSync.blocksMovement)
+							character.EnableAgent(true);
 						continue;
+					}
 
 					if (AnimSync.animState != string.Empty)
 						loco.SetParam(AnimSync.animState, false);
@@ -470,6 +475,9 @@ namespace fenlarix.rip
 			foreach (AnimSyncObject AnimSync in postAnimSyncs)
 			{
 				Character character;
+
+				if (!AnimSync.character)
+					continue;
 
 				if (!characterMap.TryGetValue(AnimSync.character, out character))
 					continue;
@@ -742,11 +750,17 @@ namespace fenlarix.rip
 		}
 
 		/// <summary>
-		/// Mary is hidden and the others are restored before the base checks run, even if the base
-		/// then returns early.
+		/// Mary is hidden and the others are restored only once the base has ended the interaction.
 		/// </summary>
 		protected override void EndInteraction(IInteraction interaction)
 		{
+			bool wasRunning = isRunning;
+
+			base.EndInteraction(interaction);
+
+			if (!wasRunning || isRunning)
+				return;
+
 			if (mary)
 				mary.SetActive(false);
 
@@ -755,8 +769,6 @@ namespace fenlarix.rip
 
 			if (pegleg)
 				pegleg.SetActive(true);
-
-			base.EndInteraction(interaction);
 		}
 	}
 }
