@@ -55,7 +55,7 @@ namespace fenlarix.rip
 				return true;
 			}
 
-			animator.runtimeAnimatorController = Object.Instantiate(data.Controller);
+			animator.runtimeAnimatorController = null == data.Controller ? null : Object.Instantiate(data.Controller);
 			character.CharacterConfig.runtimeAnimatorControllerGUID = null == data.Controller ? string.Empty : Singleton<EntityCatalogue>.Instance.GetRuntimeAnimatorControllerGUID(data.Controller);
 			return true;
 		}
