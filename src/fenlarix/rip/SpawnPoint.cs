@@ -175,7 +175,17 @@ namespace fenlarix.rip
 
         static void DeleteMarker(SpawnPointMarker marker)
         {
-            Object.Destroy(marker.gameObject);
+            if(Application.isPlaying)
+            {
+                // Detach first so the object no longer counts as a marker of this spawn point
+                // while its destruction is pending.
+                marker.transform.SetParent(null);
+                Object.Destroy(marker.gameObject);
+            }
+            else
+            {
+                Object.DestroyImmediate(marker.gameObject);
+            }
         }
 
         /// <summary>
@@ -200,6 +210,9 @@ namespace fenlarix.rip
                 // repeated calls do not duplicate markers.
                 _ = data.Instantiate(this.transform);
             }
+
+            this.markers.Clear();
+            this.markers.AddRange(this.GetComponentsInChildren<SpawnPointMarker>(true));
         }
 
         /// <summary>
