@@ -300,7 +300,14 @@ namespace fenlarix.rip
 
             // Data is cleared first so the next Instantiate builds a fresh object instead of
             // returning the destroyed one.
-            Object.Destroy(this.cached);
+            if(Application.isPlaying)
+            {
+                Object.Destroy(this.cached);
+            }
+            else
+            {
+                Object.DestroyImmediate(this.cached);
+            }
             this.cached = null;
 
             var actorList = Singleton<ActorList>.Instance;
