@@ -193,12 +193,12 @@ namespace fenlarix.rip
                         // Unknown query types fall back to IsTrue.
                         case QueryType.IsTrue:
                         default:
-                            // Truth means the value does not compare equal to integer 0, so the
-                            // check depends on the stored type being comparable with an int.
-                            result = (comparable != null && comparable.CompareTo(0) != 0);
+                            // Truth means the value does not compare equal to the zero of its own
+                            // stored type.
+                            result = (comparable != null && comparable.CompareTo(ZeroOf(otherValue)) != 0);
                             break;
                         case QueryType.IsFalse:
-                            result = (comparable != null && comparable.CompareTo(0) == 0);
+                            result = (comparable != null && comparable.CompareTo(ZeroOf(otherValue)) == 0);
                             break;
 
                         case QueryType.EqualTo:
@@ -238,6 +238,11 @@ namespace fenlarix.rip
         {
             // Replaces the whole table, including the active story list held in the data.
             data = StoryStateData.Load(EIDSO_StoryStateData.Id);
+        }
+
+        private static object ZeroOf(object value)
+        {
+            return value is string ? (object)string.Empty : Convert.ChangeType(0, value.GetType());
         }
 
         private void AttachStoryStateIdentifier()
