@@ -58,9 +58,9 @@ namespace fenlarix.rip
 				return;
 			}
 
-			// distanceAway defaults to -5, so subtracting forward places the camera 5 units behind
+			// distanceAway defaults to -5, so adding forward scaled by it places the camera 5 units behind
 			// the target, then 2 up.
-			targetPosition = follow.position + Vector3.up * distanceUp - follow.forward * distanceAway;
+			targetPosition = follow.position + Vector3.up * distanceUp + follow.forward * distanceAway;
 
 			transform.position = Vector3.Lerp(transform.position, targetPosition, Time.deltaTime * smooth);
 
