@@ -740,6 +740,10 @@ namespace Game.Tests
             EngineLoop.Run(1);
             Assert.Equal(0, soNo.TimesCompleted);
             Assert.Equal(0, soNo.Interaction.TimeCompletedThisLoad);
+
+            // A refused trigger leaves it free to start again: once its triggerable succeeds, it runs.
+            Set(no.GetComponent<TriggerOnInkState>(), "InkStateTriggered", true);
+            Assert.True(EngineLoop.RunUntil(() => soNo.TimesCompleted == 1, 5));
         }
 
         // ---- C6 markers and spawn points ----

@@ -147,7 +147,7 @@ namespace fenlarix.rip
 
                 var triggerable = GetTriggerable();
                 // With no target, or a target that doesn't implement ITriggerable, success stays
-                // false and isRunning stays true.
+                // false and isRunning is reset below.
                 if (triggerable != null)
                 {
                     success = triggerable.OnTrigger();
@@ -159,6 +159,10 @@ namespace fenlarix.rip
                     // event below reaches listeners before the ended one.
                     Invoke( "InteractionEnded", 0.016f );
                     OnInteractionStarted?.Invoke( this );
+                }
+                else
+                {
+                    isRunning = false;
                 }
             }
 
