@@ -19,10 +19,10 @@ namespace fenlarix.rip
         [SerializeField] private VariantWeight[] variantWeights;
         List<KeyValuePair<int, float>> kvps;
         /// <summary>
-        /// paramId is static, so it is shared by every instance, and the last Awake decides which
-        /// parameter all of them write.
+        /// paramId is per instance, so each behaviour writes the parameter named by its own
+        /// param field.
         /// </summary>
-        static int paramId = 0;
+        int paramId = 0;
         [SerializeField] private string param = "variant";
 
         void Awake()
