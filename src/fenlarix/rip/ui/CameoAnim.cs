@@ -108,7 +108,10 @@ namespace fenlarix.rip.ui
 		/// </summary>
 		public void OnAnimationComplete()
 		{
-			button.interactable = true;
+			if (button)
+			{
+				button.interactable = true;
+			}
 			rectTransform.eulerAngles = startRotation;
 			rectTransform.localScale = startScale;
 		}
