@@ -6,6 +6,7 @@ namespace fenlarix.rip.ui
 	/// <summary>
 	/// Serialized blur values copied onto a BlurOptimized effect; iterations default to one pass.
 	/// </summary>
+	[System.Serializable]
 	public sealed class CameraBlurData
     {
         [SerializeField]
