@@ -98,6 +98,7 @@ namespace fenlarix.rip.ui
 
             interactionType = this.interactionData.InteractionType;
             SetText(this.interactionData.Name);
+            isInputEnabled = true;
         }
 
         private void SetText(string text)
@@ -179,8 +180,8 @@ namespace fenlarix.rip.ui
 
         public void OnExit()
         {
-            // isInputEnabled is only ever set false in this class, so hover events stay ignored
-            // unless it is set elsewhere.
+            // isInputEnabled is set true by Initialise and false by Reset, so hover events are
+            // ignored until the entry is initialised.
             if (!isInputEnabled)
                 return;
 
