@@ -220,7 +220,7 @@ namespace fenlarix.rip.ui
                 () => ShowItem(0));
 
             // Runs on unscaled time so the animation plays while the game is paused.
-            sequence.SetUpdate(true);
+            sequence.SetUpdate(true).SetTarget(this);
 
             sequence.Play();
         }
@@ -258,7 +258,7 @@ namespace fenlarix.rip.ui
             sequence.Append(
                     _pointerImage.DORotate(new Vector3(0f, 0f, _animData.PointerClockwiseRotation), _animData.PointerRotateClockwiseTime, RotateMode.Fast));
 
-            sequence.SetUpdate(true);
+            sequence.SetUpdate(true).SetTarget(this);
 
             sequence.Play();
         }
