@@ -296,12 +296,14 @@ namespace fenlarix.rip.ui
       }
       GameObject gameObjectTargetTM = new GameObject("InventoryObjectViewer_TargetTM");
 
-      // This reassigns the selected pivot field to the new pivot. The pivot is deactivated at the
-      // end, so callers should call SetInventoryObject afterwards to pick what is shown.
+      // The selected pivot field points at the new pivot while it is built and is restored at the
+      // end, where the new pivot is deactivated, so callers should call SetInventoryObject to pick
+      // what is shown.
+      Transform previousTargetTransform = _targetTransform;
       _targetTransform = gameObjectTargetTM.transform;
 
       this._targetTransform.parent = _3dObjectAttachPoint.transform;
-      this._targetTransform.position =  Vector3.zero;
+      this._targetTransform.localPosition =  Vector3.zero;
       this._targetTransform.localScale = Vector3.one;
 
       _objectTransform = newInventoryItemGO.transform;
@@ -325,6 +327,7 @@ namespace fenlarix.rip.ui
       this._inventoryData_LUT.Add(item, itemData);
 
       this._targetTransform.gameObject.SetActive(false);
+      this._targetTransform = previousTargetTransform;
 
       return item;
     }
