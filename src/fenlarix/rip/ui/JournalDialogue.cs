@@ -21,6 +21,8 @@ namespace fenlarix.rip.ui
 
             if (_activeJournal != null)
             {
+                OnJournalUnloaded(_activeJournal);
+                OnJournalLoaded(_activeJournal);
                 _activeJournal.RequestPageRefresh();
             }
         }
@@ -329,6 +331,8 @@ namespace fenlarix.rip.ui
             {
                 Singleton<JournalLoadManager>.Instance.InventoryJournalViewController.Hide(bOnStartup);
             }
+
+            ShowDialogue(false);
         }
 
         private void ShowDialogue(bool bShow)
@@ -378,6 +382,7 @@ namespace fenlarix.rip.ui
             DetachSubtitles();
 
             _rootGO.SetActive(false);
+            ShowDialogue(false);
 
             if (null != _buttonController)
             {
