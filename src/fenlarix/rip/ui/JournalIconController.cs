@@ -167,10 +167,11 @@ namespace fenlarix.rip.ui
 		// Token: 0x0600578D RID: 22413 RVA: 0x0019E7C2 File Offset: 0x0019C9C2
 		public void OnMouseExit(PageSection pageSection)
 		{
-			// An inactive object cannot start coroutines, and its bits are already cleared or
-			// irrelevant, so the exit is ignored.
+			// An inactive object cannot start coroutines, so the section's bit is cleared at once
+			// instead.
 			if (!base.gameObject.activeSelf)
 			{
+				this._hoverFlag &= (byte)~(int)pageSection;
 				return;
 			}
 			base.StartCoroutine(this.HideIconNextFrame(pageSection));
