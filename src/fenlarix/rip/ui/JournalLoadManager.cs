@@ -367,6 +367,8 @@ namespace fenlarix.rip.ui
                 journalInteractionsManager = null;
             }
 
+            instancedInteractions.Clear();
+
             _isInitialised = false;
             Initialise();
         }
