@@ -116,6 +116,7 @@ namespace fenlarix.rip.ui
             }
             button_LUT.Clear();
             buttons.Clear();
+            selectedButton = null;
         }
 
         public void AddButton(IButton button)
