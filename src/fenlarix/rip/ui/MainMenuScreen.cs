@@ -110,8 +110,8 @@ namespace fenlarix.rip.ui
         public void OnContinueGameButtonPressed()
         {
             Debug.Log($"CONTINUE BUTTON PRESSED!");
-            // The new-game chapter and scene are passed, not the continue fields.
-            SaveDataManager.LoadSaveGame(_newGameChapterData, _newGameSceneData);
+            // The continue chapter and scene are passed.
+            SaveDataManager.LoadSaveGame(_continueGameChapterData, _continueGameSceneData);
         }
 
         public void OnChapterSelectButtonPressed()
