@@ -67,16 +67,19 @@ namespace fenlarix.rip.ui
 
             underlineImage
                 .DOFade(animData.UnderlineFadeAnimData.FadeInAlpha, animData.UnderlineFadeAnimData.FadeInDuration)
+                .SetTarget(this)
                 .SetDelay(animData.UnderlineFadeAnimData.FadeInDelay)
                 .SetEase(animData.UnderlineFadeAnimData.FadeInEaseType);
 
             diamondLeftImage
                 .DOFade(animData.DiamondFadeAnimData.FadeInAlpha, animData.DiamondFadeAnimData.FadeInDuration)
+                .SetTarget(this)
                 .SetDelay(animData.DiamondFadeAnimData.FadeInDelay)
                 .SetEase(animData.DiamondFadeAnimData.FadeInEaseType);
 
             diamondRightImage
                .DOFade(animData.DiamondFadeAnimData.FadeInAlpha, animData.DiamondFadeAnimData.FadeInDuration)
+               .SetTarget(this)
                .SetDelay(animData.DiamondFadeAnimData.FadeInDelay)
                .SetEase(animData.DiamondFadeAnimData.FadeInEaseType);
 
@@ -84,11 +87,13 @@ namespace fenlarix.rip.ui
             // at least InDelay plus InDuration or they overlap. The out tween also uses
             // InDuration.
             DOTween.To(TextScale, ScaleText, animData.SelectBumpAnimData.InScaleFactor * fontSize, animData.SelectBumpAnimData.InDuration)
+                .SetTarget(this)
                 .SetDelay(animData.SelectBumpAnimData.InDelay)
                 .SetUpdate(true);
 
             // Hover completion is reported only when the text tween ends.
             DOTween.To(TextScale, ScaleText, animData.SelectBumpAnimData.OutScaleFactor * fontSize, animData.SelectBumpAnimData.InDuration)
+                .SetTarget(this)
                 .SetDelay(animData.SelectBumpAnimData.OutDelay)
                 .SetUpdate(true)
                 .OnComplete(OnPointerEnterAnimComplete);
@@ -140,6 +145,7 @@ namespace fenlarix.rip.ui
             // when time is scaled to zero.
             underlineImage
                 .DOFade(animData.UnderlineFadeAnimData.FadeOutAlpha, animData.UnderlineFadeAnimData.FadeOutDuration)
+                .SetTarget(this)
                 .SetDelay(animData.UnderlineFadeAnimData.FadeOutDelay)
                 .SetEase(animData.UnderlineFadeAnimData.FadeOutEaseType)
                 .SetUpdate(true)
@@ -147,6 +153,7 @@ namespace fenlarix.rip.ui
 
             diamondLeftImage
                 .DOFade(animData.DiamondFadeAnimData.FadeOutAlpha, animData.DiamondFadeAnimData.FadeOutDuration)
+                .SetTarget(this)
                 .SetDelay(animData.DiamondFadeAnimData.FadeOutDelay)
                 .SetEase(animData.DiamondFadeAnimData.FadeOutEaseType)
                 .SetUpdate(true);
@@ -155,6 +162,7 @@ namespace fenlarix.rip.ui
             // can differ from the left one.
             diamondRightImage
                 .DOFade(animData.DiamondFadeAnimData.FadeOutAlpha, animData.DiamondFadeAnimData.FadeOutDuration)
+                .SetTarget(this)
                 .SetDelay(animData.DiamondFadeAnimData.FadeInDelay)
                 .SetEase(animData.DiamondFadeAnimData.FadeInEaseType)
                 .SetUpdate(true);
@@ -171,11 +179,13 @@ namespace fenlarix.rip.ui
             // Scales from the current font size rather than the stored base, so a click during a
             // hover bump scales from the bumped size.
             DOTween.To(TextScale, ScaleText, animData.ClickBumpAnimData.InScaleFactor * text.fontSize, animData.ClickBumpAnimData.InDuration)
+                .SetTarget(this)
                 .SetDelay(animData.ClickBumpAnimData.InDelay)
                 .SetUpdate(true);
 
             // Completing this tween calls OnButtonPressComplete, which starts the menu action.
             DOTween.To(TextScale, ScaleText, animData.ClickBumpAnimData.OutScaleFactor * text.fontSize, animData.ClickBumpAnimData.InDuration)
+                .SetTarget(this)
                 .SetDelay(animData.ClickBumpAnimData.OutDelay)
                 .SetUpdate(true)
                 .OnComplete(OnPointerClickAnimComplete);
