@@ -299,6 +299,7 @@ namespace fenlarix.rip.ui
                 // so we will play the show anim here instead
                 if (!bVisible)
                 {
+                    _tweener.Kill();
                     PlaySlideOnAnim();
                 }
             }
