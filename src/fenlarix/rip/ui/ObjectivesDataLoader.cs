@@ -44,6 +44,7 @@ namespace fenlarix.rip.ui
         /// is reloaded.
         /// </summary>
         private Dictionary<ObjectiveMenuItemLUTKey, ObjectiveMenuItemLUTValue> _objectiveMenuItem_LUT = new Dictionary<ObjectiveMenuItemLUTKey, ObjectiveMenuItemLUTValue>();
+        private List<KeyValuePair<Task, TaskMenuItem>> _taskCompleteHandlers = new List<KeyValuePair<Task, TaskMenuItem>>();
 
         /* Public */
 
@@ -87,6 +88,9 @@ namespace fenlarix.rip.ui
             ObjectivesMenu.RemoveMenuItems();
             _taskMenuItem_LUT.Clear();
             _objectiveMenuItem_LUT.Clear();
+            foreach (KeyValuePair<Task, TaskMenuItem> pair in _taskCompleteHandlers)
+                pair.Key.OnInteractionEnded -= pair.Value.OnTaskComplete;
+            _taskCompleteHandlers.Clear();
 
             ObjectiveSO[] objectiveList = Singleton<ObjectiveGraph>.Instance.Objectives.ToArray();
             GameObject menuItemPrefab;
@@ -130,14 +134,18 @@ namespace fenlarix.rip.ui
                     taskMenuItem.SetNewItem(task.New);
                     taskMenuItem.OnTaskSelectedCallback += task.OnTaskSelected;
 
-                    // These handlers are added on every reload and never removed, so repeated
-                    // loads add more calls per task event.
+                    // Handlers are removed before being added so repeated loads keep one call
+                    // per task event.
+                    task.Task.OnInteractionStarted           -= this.ObjectivesMenu.OnObjectiveUpdated;
                     task.Task.OnInteractionStarted           += this.ObjectivesMenu.OnObjectiveUpdated;
                     task.Task.OnInteractionEnded             += taskMenuItem.OnTaskComplete;
+                    _taskCompleteHandlers.Add(new KeyValuePair<Task, TaskMenuItem>(task.Task, taskMenuItem));
 
                     taskMenuItemList.Add(taskMenuItem);
 
+                    task.Task.OnInteractionEnded -= this.ObjectivesMenu.OnObjectiveUpdated;
                     task.Task.OnInteractionEnded += this.ObjectivesMenu.OnObjectiveUpdated;
+                    task.Task.OnInteractionEnded -= OnInteractionEnded;
                     task.Task.OnInteractionEnded += OnInteractionEnded;
 
                     if (task.Complete)
@@ -163,9 +171,9 @@ namespace fenlarix.rip.ui
                     }
                     else
                     {
-                        // Add throws if the same locked task appears under two objectives, unlike
-                        // the guarded add above.
-                        _objectiveMenuItem_LUT.Add(task.Task, objectiveMenuItem);
+                        // Guarded like the add above; the first objective wins.
+                        if (!_objectiveMenuItem_LUT.ContainsKey(task.Task))
+                            _objectiveMenuItem_LUT.Add(task.Task, objectiveMenuItem);
                         taskMenuItem.Lock();
                         Interaction interaction = ((IInteraction)task.Task).Wrapper;
                         // Removing before adding keeps exactly one handler per interaction across
