@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace fenlarix.rip.ui
 {
-    using ContentData = ObjectivesBrowserContentData;
-    
     /// <summary>
     /// Journal menu: splits objectives into open and completed groups, keeps one objective and one
     /// task selected, and feeds the detail pane.
@@ -173,11 +171,6 @@ namespace fenlarix.rip.ui
                 Debug.LogError("Menu item should be an objective!");
                 return;
             }
-
-            ContentData contentData = (ContentData)clickedMenuItem.BrowserContentData;
-            // The clicked objective's description is always blanked, so its detail text is cleared
-            // by any click.
-            contentData.Description = string.Empty;
 
             if (SelectedMenuItemList.Contains(clickedMenuItem) && !bForceOpen)
             {
