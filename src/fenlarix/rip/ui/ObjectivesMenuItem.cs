@@ -202,7 +202,9 @@ namespace fenlarix.rip.ui
 
         public void Select()
         {
+            isSelected = true;
             menuItemText.color = selectedTextColor;
+            menuItemImage.color = selectedImageColor;
 
             if (OnExpandableMenuItemSelected != null)
             {
@@ -212,7 +214,9 @@ namespace fenlarix.rip.ui
 
         public void Deselect()
         {
+            isSelected = false;
             menuItemText.color = deselectedTextColor;
+            menuItemImage.color = deselectedImageColor;
             // Deselect walks into every child before raising its own event, so listeners see the
             // whole subtree already deselected.
             for (int i = 0, childrenCount = children.Count; i < childrenCount; i++)
