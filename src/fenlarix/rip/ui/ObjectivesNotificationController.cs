@@ -126,9 +126,13 @@ namespace fenlarix.rip.ui
                 return;
             }
 
-            // This can return null when the task is not among the objective's tasks, and
-            // DisplayNotification then reads IsHidden on that null.
+            // This can return null when the task is not among the objective's tasks, and such a
+            // task is not shown.
             TaskSO taskSo = GetTaskSoFromObjectiveSoAndTask(objectiveSO, task);
+            if (taskSo == null)
+            {
+                return;
+            }
 
             if (IsDuplicateTask(taskSo))
             {
