@@ -346,9 +346,8 @@ namespace fenlarix.rip.ui
 		{
 			this._camera = camera;
 			
-			// The arrays are sized only on first use; a later template with a different grid size
-			// would index past them.
-			if (this._pageColliders == null)
+			// The arrays are sized on first use and again whenever the grid size changes.
+			if (this._pageColliders == null || this._pageColliders.GetLength(0) != gridCellsUp || this._pageColliders.GetLength(1) != gridCellsAcross)
 			{
 				this._pageColliders = new PageCollider[gridCellsUp, gridCellsAcross];
 				this._pageCentrePoints = new Vector3[gridCellsUp, gridCellsAcross];
