@@ -248,22 +248,22 @@ public class PotionsUI : MonoBehaviour
             _actionButtons[0] = _actionOneButton;
             _actionButtons[1] = _actionTwoButton;
             _actionButtons[2] = _actionThreeButton;
-            _actionButtons[3] = _actionThreeButton;
-            _actionButtons[4] = _actionThreeButton;
+            _actionButtons[3] = _actionFourButton;
+            _actionButtons[4] = _actionFiveButton;
 
             _actionButtonImages = new Image[5];
             _actionButtonImages[0] = _actionOneImage;
             _actionButtonImages[1] = _actionTwoImage;
             _actionButtonImages[2] = _actionThreeImage;
-            _actionButtonImages[3] = _actionThreeImage;
-            _actionButtonImages[4] = _actionThreeImage;
+            _actionButtonImages[3] = _actionFourImage;
+            _actionButtonImages[4] = _actionFiveImage;
 
             _actionButtonText = new Text[5];
             _actionButtonText[0] = _actionOneText;
             _actionButtonText[1] = _actionTwoText;
             _actionButtonText[2] = _actionThreeText;
-            _actionButtonText[3] = _actionThreeText;
-            _actionButtonText[4] = _actionThreeText;
+            _actionButtonText[3] = _actionFourText;
+            _actionButtonText[4] = _actionFiveText;
 
             // This array must exist before the SetActionButton calls below, which write into it.
             _actionButtonIds = new PotionButtonId[5];
