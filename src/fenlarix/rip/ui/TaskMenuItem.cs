@@ -333,9 +333,9 @@ public sealed class TaskMenuItem : MonoBehaviour, IExpandableMenuItem
 	private void ClearLines()
 	{
 		Canvas.ForceUpdateCanvases();
-		// The wrap width is taken from the first line's preferred width before it is cleared, so
-		// it reflects the text shown there beforehand.
-		_minWidth = UnityEngine.UI.LayoutUtility.GetPreferredWidth(lines[0].Text.rectTransform);
+		// The wrap width is taken from the first line's rect width, so it does not depend on the
+		// text shown there beforehand.
+		_minWidth = lines[0].Text.rectTransform.rect.width;
 
 		foreach (TaskMenuItemLine line in this.lines)
 		{
