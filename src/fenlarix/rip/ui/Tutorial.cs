@@ -114,6 +114,8 @@ namespace fenlarix.rip.ui
 		public void OnDialogueClosed() {
 			// Clears the backdrop so the shared HUD dialog does not show it to the next tutorial.
 			_tutorialDialogue.SetBackdropImage (null);
+			_tutorialDialogue.OnDialogueClosed				-= OnDialogueClosed;
+			_tutorialDialogue.OnNextButtonPressedCallback	-= OnNextPageButtonPressed;
 			_waitUntilNotifiedInteraction.EndInteraction();
 		}
 
