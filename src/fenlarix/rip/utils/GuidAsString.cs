@@ -18,7 +18,8 @@ namespace fenlarix.rip.utils {
         }
 
         public Guid GetGuid() {
-            return _guid;
+            Guid parsed;
+            return Guid.TryParse(_guidAsString, out parsed) ? parsed : _guid;
         }
 
         public string GetString() {
