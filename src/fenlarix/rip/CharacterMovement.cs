@@ -164,7 +164,7 @@ namespace fenlarix.rip
 
 		void Awake()
 		{
-			ISceneSetup setup = (ISceneSetup)this;
+			ISceneSetup setup = this;
 			setup.Register();
 
 			floorMask = LayerMask.GetMask("Floor", "Locomotion", "NavSelect", "NPCCharacter");
@@ -180,7 +180,7 @@ namespace fenlarix.rip
 		{
 			if (!applicationQuitting)
 			{
-				ISceneSetup setup = (ISceneSetup)this;
+				ISceneSetup setup = this;
 				setup.Unregister();
 			}
 		}

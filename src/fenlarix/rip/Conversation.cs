@@ -889,7 +889,7 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
   {
     if (utterance != null)
     {
-      utterance.eventID = PlayEvent((WwiseProxy)utterance, altGameObject);
+      utterance.eventID = PlayEvent(utterance, altGameObject);
     }
     if (utterance.eventID != 0)
     {
@@ -908,7 +908,7 @@ public sealed class Conversation : MonoBehaviour, IInteraction, ISubtitleSource
     if (utterance == null) return 0;
     // The flags request the end-of-event callback, which Utterance uses to report completion. The
     // returned playing ID is zero if the post failed.
-    uint IDstop = AkSoundEngine.PostEvent(utterance.eventName, utterance.gameObject ? utterance.gameObject : altGameObject, (uint)1048585, utterance.AkEventCallback, null);
+    uint IDstop = AkSoundEngine.PostEvent(utterance.eventName, utterance.gameObject ? utterance.gameObject : altGameObject, 1048585, utterance.AkEventCallback, null);
     return IDstop;
   }
 

@@ -154,7 +154,7 @@ namespace fenlarix.rip
         void SetDefaultBlackboardValues()
         {
             // Defaults to 1 so that a read of "FightWon" before any combat has run sees a win.
-            SetBlackboardValue("FightWon", (int)1);
+            SetBlackboardValue("FightWon", 1);
         }
 
         void PrimeEncounterForStart()

@@ -673,14 +673,14 @@ namespace fenlarix.rip
 
         private void UpdatePotionUIFillLevel(float level)
         {
-            float normalisedLevelValue = level / (float)maxPotionLevel;
+            float normalisedLevelValue = level / maxPotionLevel;
             Singleton<HUD>.Instance.PotionsUI.SetPotionFillLevel(normalisedLevelValue);
         }
 
         private void UpdatePotionBubbleBalance(float balance)
         {
             // This maps -17..17 onto -1..1 for the bubble emitter.
-            balance /= (float)potionBalanceLimit;            
+            balance /= potionBalanceLimit;            
             Singleton<HUD>.Instance.PotionsUI.UpdateBubbleEmitter(balance, 1);
         }
 

@@ -333,10 +333,10 @@ namespace fenlarix.rip
         {
             float screenHeight = Screen.height;
             float screenWidth = Screen.width;
-            float texCoordX = (((float)rt.width) * uvPos.x);
+            float texCoordX = (rt.width * uvPos.x);
             // The V coordinate is flipped because the pixel matrix below puts its origin at the
             // top-left.
-            float texCoordY = (((float)rt.height) * (1 - uvPos.y));
+            float texCoordY = (rt.height * (1 - uvPos.y));
             float actualBrushSizeX = (brushSize  * brushSizeMultiplier);
             float actualBrushSizeY = (brushSize  * brushSizeMultiplier);
 

@@ -117,7 +117,7 @@ namespace fenlarix.rip
         /// </summary>
         public bool OnCheatStart()
         {
-            if(!((IInteraction)this).Running)
+            if(!this.Running)
             {
                 return InteractionStarted();
             }

@@ -422,7 +422,7 @@ namespace fenlarix.rip
             hudUi_OUT = null;
 
             string hudUIResourcePath = "Prefabs/UI/HudPrefab";
-            HudUI hudUIPrefab = (HudUI)Resources.Load<HudUI>( hudUIResourcePath );
+            HudUI hudUIPrefab = Resources.Load<HudUI>( hudUIResourcePath );
             if (hudUIPrefab == null)
             {
                 Debug.LogError( "Unable to find resource with HudUI component at path: \"" + hudUIResourcePath + "\"" );
@@ -431,7 +431,7 @@ namespace fenlarix.rip
             // The component is cast and instantiated through its GameObject. The null check on the
             // next lines comes after the name is assigned, so a missing component throws before
             // that check.
-            GameObject go = (GameObject)Object.Instantiate( hudUIPrefab.gameObject );
+            GameObject go = Object.Instantiate( hudUIPrefab.gameObject );
             hudUi_OUT = go.GetComponent<HudUI>();
             hudUi_OUT.name = "HudUI_Object";
 
@@ -458,7 +458,7 @@ namespace fenlarix.rip
             }
 
             // Get a clone of the inventory prefab and attach it to our UI plane
-            GameObject inventoryGo = (GameObject)Object.Instantiate( hudUI.InventoryPrefab );
+            GameObject inventoryGo = Object.Instantiate( hudUI.InventoryPrefab );
             _inventoryScreen = inventoryGo.GetComponent<fenlarix.rip.ui.InventoryScreen>();
             if( null == _inventoryScreen )
             {
@@ -534,7 +534,7 @@ namespace fenlarix.rip
             }
 
             // Get a clone of the potions prefab and attach it to our UI plane
-            GameObject potionsGo = (GameObject)Object.Instantiate( hudUI.PotionsPanelPrefab );
+            GameObject potionsGo = Object.Instantiate( hudUI.PotionsPanelPrefab );
             _potionsUI = potionsGo.GetComponentInChildren<fenlarix.rip.ui.PotionsUI>( true );
             if( null == _potionsUI )
             {
@@ -585,7 +585,7 @@ namespace fenlarix.rip
                 return false;
             }
 
-            GameObject mgo = (GameObject)Object.Instantiate( hudUI.MovieScreenPrefab );
+            GameObject mgo = Object.Instantiate( hudUI.MovieScreenPrefab );
             _movieScreen = mgo.GetComponent<MovieScreen>();
             if( null == _movieScreen )
             {
@@ -894,7 +894,7 @@ namespace fenlarix.rip
             }
 
             // Instantiate it and attach it to our specified point
-            newHudElementGO_OUT = ((GameObject)Object.Instantiate( prefab ));
+            newHudElementGO_OUT = Object.Instantiate( prefab );
 
             RectTransform rect = newHudElementGO_OUT.GetComponent<RectTransform>();
             rect.SetParent( attachPoint );

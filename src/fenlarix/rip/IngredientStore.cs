@@ -873,7 +873,7 @@ namespace fenlarix.rip
             // This is the usual estimate of the nth prime, n·ln n + n·ln ln n. For n = 33 it gives
             // about 115 + 41 = 156, and there are 36 primes below that. It needs n of 3 or more,
             // or ln ln n is undefined or negative.
-            return (int)(n * Mathf.Log((float)n) + n * Mathf.Log(Mathf.Log((float)n)));
+            return (int)(n * Mathf.Log(n) + n * Mathf.Log(Mathf.Log(n)));
         }
 
         private static List<int> EratosthenesSieve(int limit)

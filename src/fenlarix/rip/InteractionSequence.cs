@@ -10,7 +10,7 @@ namespace fenlarix.rip
 	{
 		private void Awake()
 		{
-			InteractionHelpers.CreateInteractionWrapper(this as IInteraction);
+			InteractionHelpers.CreateInteractionWrapper(this);
 		}
 
 		public void OnAwake()

@@ -112,7 +112,7 @@ namespace fenlarix.rip {
         /// configured.
         /// </summary>
         public bool OnCheatStart() {
-            if(!((IInteraction)this).Running) {
+            if(!this.Running) {
                 return this.InteractionStarted();
             }
             return false;

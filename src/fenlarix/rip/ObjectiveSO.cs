@@ -34,7 +34,7 @@ namespace fenlarix.rip
         /// </summary>
         public void RegisterTasksCallbacks()
         {
-            Task task = null as Task;
+            Task task = null;
 
             foreach (TaskSO taskSO in Tasks)
             {

@@ -253,7 +253,7 @@ namespace fenlarix.rip
             int minNumPotentNeg3 = 2;
             // Level / 2, minus two for each extra from above, capped at 3. For example, level 6
             // gives 3 - 2 = 1.
-            int extraPotentNeg3 = ((int)currentLevel / ((int)(levelsToBumpNums / 2)) - (extraPotent8 * 2));
+            int extraPotentNeg3 = ((int)currentLevel / (levelsToBumpNums / 2) - (extraPotent8 * 2));
             extraPotentNeg3 = Mathf.Min(3, extraPotentNeg3);
             int numPotentNeg3 = minNumPotentNeg3 + extraPotentNeg3;
 
@@ -561,20 +561,20 @@ namespace fenlarix.rip
             int farthingsInAPence = 4;
 
             // See how many pounds we can get out of the score
-            int quotientPounds = (int)(score / farthingsInAPound);
+            int quotientPounds = score / farthingsInAPound;
             // Each step removes the whole units just counted, so the next step only sees the
             // remainder.
             score -= quotientPounds * farthingsInAPound;
 
             // See how many shillings we can get out of the score
-            int quotientShillings = (int)(score / farthingsInAShilling);
+            int quotientShillings = score / farthingsInAShilling;
             score -= quotientShillings * farthingsInAShilling;
 
             // See how many pence we can get out of the score
-            int quotientPence = (int)(score / farthingsInAPence);
+            int quotientPence = score / farthingsInAPence;
             score -= quotientPence * farthingsInAPence;
 
-            int quotientFarthings = (int)score;
+            int quotientFarthings = score;
 
             string displayString = string.Empty;
 

@@ -242,7 +242,7 @@ namespace fenlarix.rip
 
         private static object ZeroOf(object value)
         {
-            return value is string ? (object)string.Empty : Convert.ChangeType(0, value.GetType());
+            return value is string ? string.Empty : Convert.ChangeType(0, value.GetType());
         }
 
         private void AttachStoryStateIdentifier()

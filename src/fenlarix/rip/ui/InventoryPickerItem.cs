@@ -69,7 +69,7 @@ namespace fenlarix.rip.ui
             {
                 if (iPickerItem == null)
                 {
-                    iPickerItem = this as IPickerItem;
+                    iPickerItem = this;
                 }
 
                 return iPickerItem;

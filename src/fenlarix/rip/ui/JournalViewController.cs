@@ -36,13 +36,13 @@ namespace fenlarix.rip.ui
     /// </summary>
     private IExamineObjectViewer _examineObjectViewerWrapper {
       get {
-        return (IExamineObjectViewer)this;
+        return this;
       }
     }
 
     public IJournalViewController JournalViewControllerWrapper {
       get {
-        return (IJournalViewController)this;
+        return this;
       }
     }
 

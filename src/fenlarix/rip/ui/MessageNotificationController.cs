@@ -65,8 +65,8 @@ namespace fenlarix.rip.ui
             Singleton<HUD>.Instance.OnNotificationsEnabled += OnNotificationsEnabled;
             Singleton<HUD>.Instance.OnNotificationsDisabled += OnNotificationsDisabled;
 
-            ((IDialogueGUI)notificationSlideAnimator).OnDialogueOpened += OnSlideAnimShowComplete;
-            ((IDialogueGUI)notificationSlideAnimator).OnDialogueClosed += OnSlideAnimHideComplete;
+            notificationSlideAnimator.OnDialogueOpened += OnSlideAnimShowComplete;
+            notificationSlideAnimator.OnDialogueClosed += OnSlideAnimHideComplete;
 
             ClearNotification();
         }

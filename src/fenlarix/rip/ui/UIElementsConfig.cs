@@ -119,8 +119,8 @@ namespace fenlarix.rip.ui
 
         public bool UIElementIsHidden(UIElementFlags elementFlag)
         {
-            uint result = (uint)(hiddenUIElements & (uint)elementFlag);
-            return (result != (uint)0);
+            uint result = (hiddenUIElements & (uint)elementFlag);
+            return (result != 0);
         }
 
         private bool UIElementStateChanged(UIElementFlags elementFlag, uint cachedhiddenUIElements)
