@@ -65,23 +65,11 @@ public sealed class ShowMeshBounds : MonoBehaviour
 		}
 
 		Renderer boundsRenderer = bounds.GetComponent<Renderer>();
-		Material boundsMat = boundsRenderer != null ? boundsRenderer.sharedMaterial : null;
-		if (Application.isPlaying)
+		if (boundsRenderer != null && boundsRenderer.sharedMaterial != null)
 		{
-			if (boundsMat != null)
-			{
-				Destroy(boundsMat);
-			}
-			Destroy(bounds.gameObject);
+			Picker.Util.DestroyObject(boundsRenderer.sharedMaterial);
 		}
-		else
-		{
-			if (boundsMat != null)
-			{
-				DestroyImmediate(boundsMat);
-			}
-			DestroyImmediate(bounds.gameObject);
-		}
+		Picker.Util.DestroyObject(bounds.gameObject);
 	}
 
 	/// <summary>

@@ -48,8 +48,7 @@ namespace fenlarix.rip
                 collection.Markers.Where(m => !existing.Contains(m));
 
             foreach (var i in toDestroy) {
-                if (Application.isPlaying) Destroy( markers[i].gameObject );
-                else DestroyImmediate( markers[i].gameObject );
+                Picker.Util.DestroyObject( markers[i].gameObject );
             }
             foreach (var m in toCreate) {
                 m.Instantiate(transform);

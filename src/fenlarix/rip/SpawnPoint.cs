@@ -180,12 +180,8 @@ namespace fenlarix.rip
                 // Detach first so the object no longer counts as a marker of this spawn point
                 // while its destruction is pending.
                 marker.transform.SetParent(null);
-                Object.Destroy(marker.gameObject);
             }
-            else
-            {
-                Object.DestroyImmediate(marker.gameObject);
-            }
+            Picker.Util.DestroyObject(marker.gameObject);
         }
 
         /// <summary>

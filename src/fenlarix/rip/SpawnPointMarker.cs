@@ -300,14 +300,7 @@ namespace fenlarix.rip
 
             // Data is cleared first so the next Instantiate builds a fresh object instead of
             // returning the destroyed one.
-            if(Application.isPlaying)
-            {
-                Object.Destroy(this.cached);
-            }
-            else
-            {
-                Object.DestroyImmediate(this.cached);
-            }
+            Picker.Util.DestroyObject(this.cached);
             this.cached = null;
 
             var actorList = Singleton<ActorList>.Instance;
