@@ -223,6 +223,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void B2_AnInvalidChemistStateWithNoMappedSaveAndNoTimeOfDayTakesTheChemistDefault()
+        {
+            var (_, _, night) = CatalogueAssets();
+            var restore = Set(Asset<GameStateRestoreSO>("GameStateRestoreSO"), "chemistTimeOfDayDefault", night);
+            typeof(GameStateRestoreSO).GetField("index", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, restore);
+            GameState.CurrentScene = "Chemist";
+
+            GameState.LoadGameStateData();
+
+            Assert.Equal(new[] { night }, GameState.CurrentTimeOfDayStack);
+        }
+
+        [Fact]
         public void B2_PausingStopsTimeAndPausesWwiseUnlessABlockerHoldsIt()
         {
             var blocker = new GameObject("Cutscene");
@@ -258,12 +271,13 @@ namespace Game.Tests
         {
             public SceneSetupPriority priority;
             public List<string> calls;
+            public Action onAwake;
             SceneSetupPriority ISceneSetup.Priority => priority;
             private void Awake() => ((ISceneSetup)this).Register();
             void ISceneSetup.Register() => StageCoordinator.Instance.RegisterSceneSetupInterface(this);
             void ISceneSetup.Unregister() => StageCoordinator.Instance.UnregisterSceneSetupInterface(this);
             void ISceneSetup.OnSceneBeacon() => calls.Add("Beacon " + priority);
-            void ISceneSetup.OnAwake() => calls.Add("Awake " + priority);
+            void ISceneSetup.OnAwake() { calls.Add("Awake " + priority); onAwake?.Invoke(); }
             void ISceneSetup.OnInitialise() => calls.Add("Initialise " + priority);
             void ISceneSetup.OnStart() => calls.Add("Start " + priority);
             void ISceneSetup.OnSceneSetupComplete() => calls.Add("Complete " + priority);
@@ -321,6 +335,66 @@ namespace Game.Tests
             Assert.True(GameState.CanPause);
             Assert.True(EngineLoop.RunUntil(() => Curtain.overlay.alpha <= 0f, 2f));
             Assert.Equal(0, EngineLoop.ExceptionCount + EngineLoop.ErrorCount);
+        }
+
+        [Fact]
+        public void B4_ASetupRegisteredDuringTheBeaconPassJoinsItsLaterPhasesAndNoEarlierSetupRunsTwice()
+        {
+            var calls = new List<string>();
+            OnSceneLoaded("Docks", () =>
+            {
+                var early = Inactive("Default").AddComponent<SetupProbe>();
+                early.priority = SceneSetupPriority.Default; early.calls = calls;
+                early.onAwake = () =>
+                {
+                    if (!calls.Contains("Beacon Default") || calls.Contains("Awake TimeOfDay")) return;
+                    var late = Inactive("TimeOfDay").AddComponent<SetupProbe>();
+                    late.priority = SceneSetupPriority.TimeOfDay; late.calls = calls;
+                    late.gameObject.SetActive(true);
+                };
+                early.gameObject.SetActive(true);
+                new GameObject("Beacon").AddComponent<SceneLoadBeacon>();
+            });
+            SceneLoaderAdditive.Instance.RequestSceneLoad("Docks", "", true, FadeOut.FadeType.OutToBlack);
+            Assert.True(EngineLoop.RunUntil(() => Singleton<StageCoordinator>.Instance.SceneLaunched, 5f));
+
+            var order = new List<string> { "Beacon Default", "Awake Default", "Initialise Default", "Beacon TimeOfDay", "Awake TimeOfDay",
+                "Initialise TimeOfDay", "Start TimeOfDay", "Start Default", "Complete TimeOfDay", "Complete Default" };
+            Assert.Equal(order, calls.GetRange(calls.IndexOf("Beacon Default"), order.Count));
+            Assert.Equal(0, EngineLoop.ExceptionCount + EngineLoop.ErrorCount);
+        }
+
+        [Fact]
+        public void B4_TheSceneWaitsToLaunchWhileAnObjectReportsItselfPending()
+        {
+            var loading = new GameObject("StreamingProp");
+            OnSceneLoaded("Docks", () =>
+            {
+                Singleton<StageCoordinator>.Instance.Pending(loading, false);
+                new GameObject("Beacon").AddComponent<SceneLoadBeacon>();
+            });
+            SceneLoaderAdditive.Instance.RequestSceneLoad("Docks", "", true, FadeOut.FadeType.OutToBlack);
+            EngineLoop.Run(4f);
+            Assert.False(Singleton<StageCoordinator>.Instance.SceneLaunched);
+
+            Singleton<StageCoordinator>.Instance.Pending(loading, true);
+            Assert.True(EngineLoop.RunUntil(() => Singleton<StageCoordinator>.Instance.SceneLaunched, 2f));
+        }
+
+        [Fact]
+        public void B3_AnExclusiveTransitionEndsAsSoonAsItHasRequestedItsScene()
+        {
+            var door = Part<LevelTransitionAdditive>("ToDocks");
+            door.startOn = InteractionTrigger.StartOnUI;
+            door.scenesToLoad = new[] { new SceneLoadData { sceneToLoad = "Docks" } };
+            Wake(door);
+            bool ended = false;
+            ((IInteraction)door).OnInteractionEnded += _ => ended = true;
+
+            Assert.False(((IInteraction)door).OnUISelect());
+            Assert.True(ended);
+            Assert.False(((IInteraction)door).Running);
+            Assert.True(EngineLoop.RunUntil(() => SceneLoaderAdditive.Instance.GetStatus("Docks") == SceneLoadStatus.eSLS_Loaded, 3f));
         }
 
         [Fact]

@@ -292,6 +292,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void C2_TheLeaderWalkingIntoATransitionKeepsItRunningUntilItsSceneHasLoaded()
+        {
+            var mary = Player("Mary", Vector3.zero);
+            var root = Level();
+            var so = So();
+            var door = Interactive<LevelTransitionAdditive>(root.transform, "ToCellar", so, ("startOn", InteractionTrigger.StartOnTouch),
+                ("scenesToLoad", new[] { new SceneLoadData { sceneToLoad = "Cellar", levelIsExclusive = false, fadeStyle = FadeOut.FadeType.None } }));
+            door.gameObject.AddComponent<BoxCollider>();
+            With<InteractionProximityTrigger>(door.gameObject, ("targetFilter", new List<EntitySO> { mary.Entity }));
+            root.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(Launched, 5));
+
+            door.SendMessage("OnTriggerEnter", mary.Collider);
+            Assert.True(((IInteraction)door).Running);
+            Assert.True(EngineLoop.RunUntil(() => so.TimesCompleted == 1, 5));
+            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Cellar").isLoaded);
+            Assert.False(((IInteraction)door).Running);
+            Assert.Equal(0, EngineLoop.ExceptionCount);
+        }
+
+        [Fact]
         public void C2_AUiStartedBlockingInteractionReleasesTheActorsUnderItsObjectWhenItEnds()
         {
             MoviePlayer();

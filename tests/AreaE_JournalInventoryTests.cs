@@ -221,6 +221,44 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void E1_APageAskedForWhileALeafIsTurningIsRefused()
+        {
+            var hud = Hud();
+            var config = ScriptableObject.CreateInstance<JournalConfigurationSO>();
+            config.journal = Notebook(So());
+            Set(config.journal, "journalPages", new[] { Page("Page1"), Page("Page2"), Page("Page3"), Page("Page4"), Page("Page5"), Page("Page6") });
+            var load = Inactive("LoadJournal").AddComponent<LoadJournalTriggerable>();
+            load.journalConfig = config;
+            load.gameObject.SetActive(true);
+            Assert.True(((ITriggerable)load).OnTrigger());
+            var journal = JournalLoadManager.Instance.InGameJournalViewController.Journal;
+            LaunchScene();
+            var examineJournal = Inactive("ExamineJournal").AddComponent<ExamineJournalTrigger>();
+            examineJournal.gameObject.SetActive(true);
+            examineJournal.OnTrigger();
+            EngineLoop.Run(1f);
+            var animator = journal.GetComponentInChildren<Animator>();
+            PlayState<JournalOpenBehaviour>(animator);
+            var buttons = (JournalButtonController)Get(hud.InGameJournalDialogue, "_buttonController");
+            Click(buttons.NextButton.gameObject);
+            EngineLoop.Step(0.02f);
+            PlayState<JournalPageTurnBehaviour>(animator);
+            Assert.Equal(2, journal.LeftPageDataIndex);
+
+            // Back is asked for while the leaf turns forward: the forward turn finishes alone.
+            Click(buttons.NextButton.gameObject);
+            EngineLoop.Step(0.02f);
+            Click(buttons.PrevButton.gameObject);
+            EngineLoop.Step(0.02f);
+            Assert.False(animator.GetBool("PageTurnBack"));
+            PlayState<JournalPageTurnBehaviour>(animator);
+            Assert.Equal(4, journal.LeftPageDataIndex);
+            var leftInside = journal.GetComponentInChildren<SkinnedMeshRenderer>().materials.First(m => m.name.Contains("JournalPage1"));
+            Assert.Equal("Page5", leftInside.GetTexture("_MainTex").name);
+            Assert.Equal(0, EngineLoop.ExceptionCount + EngineLoop.ErrorCount);
+        }
+
+        [Fact]
         public void E2_InventoryOpensWithIKeySwitchesTabsAndCloses()
         {
             var hud = Hud();
@@ -584,6 +622,26 @@ namespace Game.Tests
             Assert.Equal(1, investigationSo.TimesCompleted);
             Assert.NotEqual(EGuiViewState.Investigation, GuiViewController.Instance.CurrentState);
             Assert.Equal(0, EngineLoop.ExceptionCount);
+        }
+
+        [Fact]
+        public void Tutorial_WithTheCameoClickTheLastPageClosesOnlyThroughTheCameo()
+        {
+            var hud = Hud();
+            var so = So();
+            TutorialInLevel(so, "Click the ground to walk.", "Click the portrait to switch.").gameObject.AddComponent<Tutorial_RegisterForCameoClick>();
+            LaunchScene();
+            EngineLoop.Run(0.5f);
+
+            var dialogue = hud.TutorialDialogue;
+            Click(dialogue.NextButton.gameObject);
+            Assert.False(dialogue.NextButton.gameObject.activeSelf);
+            Assert.False(((Button)Get(dialogue, "_closeButton")).enabled);
+
+            hud.CameoAnim.Animate(Sprite.Create(new Texture2D(8, 8, TextureFormat.RGBA32, false), new Rect(0, 0, 8, 8), Vector2.zero));
+            EngineLoop.Run(0.2f);
+            Assert.Equal(1, so.TimesCompleted);
+            Assert.False(((GameObject)Get(dialogue, "_rootGO")).activeInHierarchy);
         }
 
         [Fact]

@@ -183,6 +183,17 @@ namespace Game.Tests
             Assert.True(wall.activeSelf);
             Assert.Same(hall, director.activeCamera);
             Assert.True(hall.gameObject.activeSelf);
+
+            // A camera handed in by another part is set up as the director's own, then switched to.
+            var deck = new GameObject("CamDeck").AddComponent<Camera>();
+            director.AddCamera(deck, false);
+            Assert.False(deck.gameObject.activeSelf);
+            Assert.NotNull(deck.GetComponent<CameraSettings>());
+            Assert.Same(deck, director.GetCamera("CamDeck"));
+            director.SetActiveCamera(deck);
+            EngineLoop.Run(0.1f);
+            Assert.Same(deck, director.activeCamera);
+            Assert.True(deck.gameObject.activeSelf);
             AssertRanClean();
         }
 

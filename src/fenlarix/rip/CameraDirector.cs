@@ -612,8 +612,9 @@ namespace fenlarix.rip
             Camera curCam;
             cameraHashLookup.TryGetValue(cam.GetHashCode(), out curCam);
 
-            // Don't Initialise the camera the handler is already watching over
-            if (!cam || cam == curCam)
+            // Don't Initialise the camera the handler is already watching over. AddCamera lists a
+            // camera before initialising it, so only one with cached settings counts as watched.
+            if (!cam || cam == curCam && settingsCache.ContainsKey(cam))
             {
                 return;
             }

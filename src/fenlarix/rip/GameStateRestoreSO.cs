@@ -95,9 +95,9 @@ namespace fenlarix.rip
                 // A struct from Find without a match has a default chapter, so a match is
                 // recognised by comparing chapter; otherwise the default time is used.
                 TimeOfDaySO chemistTime = (chapter != null && chapterTimeOfDay.chapter == chapter ? chapterTimeOfDay.timeOfDayStack[0] : this.chemistTimeOfDayDefault);
-                // The result is always two entries: the stack's first entry followed by the
-                // Chemist time. It needs a non-empty stack already present.
-                gameStateData.CurrentTimeOfDayStack = new TimeOfDaySO[2] {
+                // The result is the stack's first entry followed by the Chemist time, or the
+                // Chemist time alone when there is no stack to take a first entry from.
+                gameStateData.CurrentTimeOfDayStack = (null == gameStateData.CurrentTimeOfDayStack || 0 == gameStateData.CurrentTimeOfDayStack.Length) ? new TimeOfDaySO[1] { chemistTime } : new TimeOfDaySO[2] {
                     gameStateData.CurrentTimeOfDayStack[0],
                     chemistTime
                 };

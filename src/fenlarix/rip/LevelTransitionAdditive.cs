@@ -169,7 +169,6 @@ namespace fenlarix.rip
 			{
 				this.TriggerSceneLoad();
 			}
-			this.isRunning = true;
 			if (this.OnInteractionStarted != null)
 			{
 				this.OnInteractionStarted(this);
@@ -270,6 +269,7 @@ namespace fenlarix.rip
 				Character leader = Singleton<ActorList>.Instance.Leader;
 				if (leader && leader == componentInParent)
 				{
+					this.isRunning = true;
 					this.TriggerSceneLoad();
 					return true;
 				}

@@ -175,7 +175,12 @@ namespace fenlarix.rip
 
             this.processing = true;
 
-            var sceneSetupList = this.sceneSetupInterfaces.OrderBy((ISceneSetup sl) => sl.Priority).ToList();
+            // A nested pass runs only the setups that registered during processing.
+            var sceneSetupList = (nested ? this.sceneSetupInterfacesPending : this.sceneSetupInterfaces).OrderBy((ISceneSetup sl) => sl.Priority).ToList();
+            if(nested)
+            {
+                this.sceneSetupInterfacesPending.Clear();
+            }
 
             if(doSceneLoadBeacon)
             {
@@ -206,20 +211,21 @@ namespace fenlarix.rip
             }
 
             // Setups registered during processing are merged and given awake and initialise in a
-            // nested pass before start runs.
+            // nested pass before start runs, which then includes them.
             if(this.sceneSetupInterfacesPending.Count > 0)
             {
                 foreach(var sceneSetup in this.sceneSetupInterfacesPending)
                 {
                     this.sceneSetupInterfaces.AddUnique(sceneSetup);
                 }
-                this.sceneSetupInterfacesPending.Clear();
 
                 this.ExecuteSceneSetup(doSceneLoadBeacon, true);
+                this.sceneSetupInterfacesPending.Clear();
             }
 
             if(!nested)
             {
+                sceneSetupList = this.sceneSetupInterfaces.OrderBy((ISceneSetup sl) => sl.Priority).ToList();
                 try
                 {
                     foreach(var sceneSetup in sceneSetupList)
@@ -454,8 +460,8 @@ namespace fenlarix.rip
                 }
 
                 // Launches when every incoming scene has awoken, e.g. 3 incoming and 3 awoken
-                // gives 0.
-                if((this.scenesIncoming.Count - this.scenesAwoken.Count) == 0)
+                // gives 0, and no object reported through Pending is still loading.
+                if((this.scenesIncoming.Count - this.scenesAwoken.Count) == 0 && this.pendingList.Count == 0)
                 {
                     // No longer waiting for any scenes to load, the current scene should 'Awaken', awaken. Go run now!
                     this.DoSceneReadyToGo();

@@ -622,9 +622,9 @@ namespace fenlarix.rip.ui
 				return;
 			}
 
-			// A second turn in the same direction is refused until PageTurnFinished resets
-			// turnDirection to 0; a turn in the opposite direction is still allowed through.
-			if ((turnDirection > 0 && forward) || (turnDirection < 0 && !forward))
+			// A second turn in either direction is refused until PageTurnFinished resets
+			// turnDirection to 0.
+			if (0 != turnDirection)
 			{
 				return;
 			}

@@ -104,10 +104,12 @@ namespace fenlarix.rip.ui
 			if (_backdropList.Length > _currentTutorialTextIndex)
 				_tutorialDialogue.SetBackdropImage (_backdropList[_currentTutorialTextIndex]);
 
-			// On the last page Next is hidden and Close is enabled.
+			// On the last page Next is hidden and Close is enabled, unless the tutorial closes
+			// through a cameo click.
 			if (_currentTutorialTextIndex >= (_tutorialTextList.Length - 1)) {
 				_nextPageButton.gameObject.SetActive (false);
-				_tutorialDialogue.EnableCloseButton();
+				if (null == GetComponentInParent<Tutorial_RegisterForCameoClick>())
+					_tutorialDialogue.EnableCloseButton();
 			}
 		}
 
